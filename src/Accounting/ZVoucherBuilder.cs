@@ -222,7 +222,7 @@ public static class ZVoucherBuilder
                             // This only counts brandless cards for the note below. The routing
                             // still decides the account.
                             if (string.IsNullOrWhiteSpace(pay.CardBrand)) cardsWithoutBrand++;
-                            Post(card.Account, pay.AmountOre, card.Text, card.Label);
+                            Post(card.Account, pay.AmountOre, card.Message, card.Label);
                         }
                         break;
                     case PaymentType.MobilePay:
@@ -234,7 +234,7 @@ public static class ZVoucherBuilder
                         {
                             // A terminal payment carries its terminal ids, a till payment never does.
                             var mobile = CardAccountRouting.MobilePay(map, pay.TerminalRequestId.HasValue || !string.IsNullOrEmpty(pay.TerminalId));
-                            Post(mobile.Account, pay.AmountOre, mobile.Text, mobile.Label);
+                            Post(mobile.Account, pay.AmountOre, mobile.Message, mobile.Label);
                         }
                         break;
                     case PaymentType.CustomerAccount:

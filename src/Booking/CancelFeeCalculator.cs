@@ -22,12 +22,12 @@ public static class CancelFeeCalculator
     public static CardOnFileMode CardOnFile(
         BookingPaymentSettings settings, Guid shopId, IEnumerable<Guid> itemIds)
     {
-        // An empty item list yields Off; each item's own policy is looked up, so one Required item
+        // An empty item list yields Forbidden; each item's own policy is looked up, so one Required item
         // makes the whole booking Required.
         var modes = itemIds.Select(i => settings.PolicyFor(shopId, i).CardOnFile).ToList();
         return modes.Contains(CardOnFileMode.Required) ? CardOnFileMode.Required
              : modes.Contains(CardOnFileMode.WhenNoPrepayment) ? CardOnFileMode.WhenNoPrepayment
-             : CardOnFileMode.Off;
+             : CardOnFileMode.Forbidden;
     }
 
     /// <summary>Whether this booking actually saves a card: required always, when-no-deposit

@@ -78,7 +78,7 @@ public class OnlinePayment
     public long RemainingOre => Math.Max(0, AmountOre - RefundedOre);
 
     /// <summary>A cancellation or no-show FEE attempt, whether or not its money ever moved.</summary>
-    public bool IsCancelFee => Mode is Pos.Domain.Booking.OnlinePaymentMode.CancelFee or Pos.Domain.Booking.OnlinePaymentMode.MissedFee;
+    public bool IsCancelFee => Mode is Pos.Domain.Booking.OnlinePaymentMode.CancelFee or Pos.Domain.Booking.OnlinePaymentMode.NoShowFee;
 }
 
 /// <summary>

@@ -161,7 +161,7 @@ public static class GiftCardTypes
         return problems;
     }
 
-    /// <summary>Produktnavnet på kortet: <c>"Gavekort 200 kr."</c> eller <c>"Gavekort (valgfrit beløb)"</c>.</summary>
+    /// <summary>Produktnavnet på kortet: <c>"Gavekort 200 kr"</c> eller <c>"Gavekort (valgfrit beløb)"</c>.</summary>
     public static string ItemName(GiftCardType t, decimal? value) =>
         value is { } v ? $"{t.Name} {Money.FormatDkk(Money.FromDecimal(v))}" : $"{t.Name} (valgfrit beløb)";
 }

@@ -141,7 +141,7 @@ public static class LoyaltyEngine
                 // stable.
                 var pick = candidates.OrderBy(l => l.UnitPriceOre).First();
                 return new LoyaltyRewardPlan(
-                    [new LoyaltyRewardPart(pick.Key, pick.UnitPriceOre, Bundle: pick.Qty > 1)], null, null);
+                    [new LoyaltyRewardPart(pick.Key, pick.UnitPriceOre, SplitOne: pick.Qty > 1)], null, null);
             }
             case LoyaltyProgram.RewardAmountOff:
             case LoyaltyProgram.RewardPercentOff:

@@ -38,7 +38,7 @@ public static class Permissions
     // ---- Discounts and prices: POS tab "Rabat og pris" ----
     public const string PosDiscountLine = "pos.discount.line";
     /// <summary>
-    /// This entry is flagged IsLimit in the catalogue, so holding it goes with a percentage ceiling
+    /// This entry is flagged HasLimit in the catalogue, so holding it goes with a percentage ceiling
     /// rather than acting as a plain yes/no right.
     /// </summary>
     public const string PosDiscountMaxPercent = "pos.discount.max-percent";
@@ -215,7 +215,7 @@ public static class Permissions
 
         // POS tab 2 — Rabat og pris
         new(PosDiscountLine, "Rabat på linjer", "Rabat og pris", AreaPos),
-        new(PosDiscountMaxPercent, "Højeste rabat (%)", "Rabat og pris", AreaPos, IsLimit: true),
+        new(PosDiscountMaxPercent, "Højeste rabat (%)", "Rabat og pris", AreaPos, HasLimit: true),
         new(PosPriceOverride, "Ændre pris / åben pris", "Rabat og pris", AreaPos),
         new(PosVoidLineAfterPrint, "Annullere linjer efter udskrift", "Rabat og pris", AreaPos),
 

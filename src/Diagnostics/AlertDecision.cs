@@ -1,0 +1,9 @@
+namespace Pos.Domain.Diagnostics;
+
+/// <summary>What the alert policy decided for a report.</summary>
+public enum AlertDecision
+{
+    None,
+    Send,
+    Overflow,
+}

@@ -1,0 +1,6 @@
+namespace Pos.Domain.Entities;
+
+/// <summary>Who cancelled an appointment.</summary>
+public enum CancelledBy
+{
+}

@@ -1,0 +1,6 @@
+namespace Pos.Domain.Enums;
+
+/// <summary>Where a counter order stands.</summary>
+public enum OrderStatus
+{
+}

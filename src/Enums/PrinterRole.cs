@@ -1,0 +1,9 @@
+namespace Pos.Domain.Enums;
+
+/// <summary>What a printer is used for.</summary>
+public enum PrinterRole
+{
+    Receipt,
+    Tag,
+    Workshop,
+}

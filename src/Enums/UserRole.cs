@@ -1,0 +1,7 @@
+namespace Pos.Domain.Enums;
+
+/// <summary>A backoffice user's role.</summary>
+public enum UserRole
+{
+    Staff,
+}

@@ -1,0 +1,6 @@
+namespace Pos.Domain.Support;
+
+/// <summary>The kind of a message on a support case.</summary>
+public enum SupportMessageKind
+{
+}
