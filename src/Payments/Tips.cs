@@ -53,11 +53,11 @@ public static class TipSplit
     public static List<(string EmpId, long Ore)> Equally(long tipOre, IReadOnlyList<string> empIds)
     {
         if (empIds.Count == 0 || tipOre == 0) return [];
-        // Example: 10 øre among 3 gives 3 each with 1 over, so the first in the list gets 4. The
-        // leftover follows list order.
+        // Example: 10 øre among 3 gives 3 each with 1 over, so the first in the list gets 4; -10
+        // øre gives -3 each and the first -4. The leftover follows list order.
         var each = tipOre / empIds.Count;
         var rest = tipOre - each * empIds.Count;
-        return [.. empIds.Select((e, i) => (e, each + (i < rest ? 1 : 0))).Where(s => s.Item2 != 0)];
+        return [.. empIds.Select((e, i) => (e, each + (i < Math.Abs(rest) ? Math.Sign(rest) : 0))).Where(s => s.Item2 != 0)];
     }
 
     /// <summary>Procent af salget, afrundet til hele kroner og mindst 1 kr.; 0 hvis salg eller procent ikke er positiv.</summary>
