@@ -64,9 +64,9 @@ public static class LoyaltyEntryKinds
     public const string Adjust = "adjust";
 
     /// <summary>
-    /// Reverse and Expire do not count as activity; only earn, redeem and adjust do.
+    /// Only earn and redeem count as activity; reverse, expire and manual adjustments do not.
     /// </summary>
-    public static bool IsActivity(string kind) => kind is Earn or Redeem or Adjust;
+    public static bool IsActivity(string kind) => kind is Earn or Redeem;
 
     /// <summary>
     /// An unknown kind is shown verbatim; null shows as empty text.
