@@ -79,7 +79,9 @@ public class BookingRulesTests
             ["X: udeblivelsesgebyr i procent skal være 1–100.", "X: gebyret ved sen aflysning skal være 1–10.000 kr.", "X: depositum i procent skal være 1–100."],
             new PaymentPolicy { Mode = OnlinePaymentMode.Deposit, DepositPercent = 0, DepositFixedOre = 5, NoShowFeePercent = 101, LateCancelFeeOre = 99 }.Validate("X"));
         Assert.Equal(["X: skriv reservationsgebyret i kr."], new PaymentPolicy { Mode = OnlinePaymentMode.ReservationFee }.Validate("X"));
-        Assert.Equal(["X: ukendt valg for at gemme kort."], new PaymentPolicy { CardOnFile = (CardOnFileMode)7 }.Validate("X")[..1]);
+        Assert.Equal(["X: ukendt valg for at gemme kort.", "X: \"Gem kort ved booking\" kræver et udeblivelsesgebyr eller et gebyr ved sen aflysning."],
+            new PaymentPolicy { CardOnFile = (CardOnFileMode)7 }.Validate("X"));
+        Assert.Empty(new PaymentPolicy { CardOnFile = CardOnFileMode.Required, LateCancelFeePercent = 10 }.Validate("X"));
 
         Assert.Equal("Reservationsgebyr 150 kr (trækkes ikke fra prisen)", new PaymentPolicy { Mode = OnlinePaymentMode.ReservationFee, FeeOre = 15000 }.Describe());
         Assert.Equal("Depositum 20 %", new PaymentPolicy { Mode = OnlinePaymentMode.Deposit, DepositPercent = 20, DepositFixedOre = 100 }.Describe());
