@@ -12,6 +12,7 @@ public enum TransType
     PaymentFloat,
     FloatCheck,
     ReceivingPayment,
-    Sales,
-    Services,
+    /// <summary>The stock rules' name for a sale.</summary>
+    Sales = Sale,
+    Services = 10,
 }

@@ -69,7 +69,7 @@ public class SigningAndOperationsTests
         Assert.Equal("3-42", RegisterNumbering.NrText(3, 42));
         Assert.Equal("Nummerering skiftet til 3-<løbenummer> fra nr 3-100", RegisterNumbering.SwitchText(3, 100));
         Assert.True(TransType.ProFormaSale.IsSale());
-        Assert.False(TransType.Sales.IsSale());
+        Assert.True(TransType.Sales.IsSale());
         Assert.True(TransType.ReturnProducts.IsReturn());
         Assert.True(TransType.FloatCheck.IsCashManagement());
         Assert.False(TransType.ReceivingPayment.IsCashManagement());
@@ -126,7 +126,7 @@ public class SigningAndOperationsTests
     [Fact]
     public void StockDeltasAndLowLevels()
     {
-        Assert.Equal(-2, StockRules.DeltaFor(TransType.Sales, 2, false, false, null));
+        Assert.Equal(-2, StockRules.DeltaFor(TransType.Sale, 2, false, false, null));
         Assert.Equal(3, StockRules.DeltaFor(TransType.Services, -3, false, false, null));
         Assert.Equal(2, StockRules.DeltaFor(TransType.ReturnProducts, -2, false, false, null));
         Assert.Equal(0, StockRules.DeltaFor(TransType.Sales, 2, true, false, null));
