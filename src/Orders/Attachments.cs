@@ -16,7 +16,7 @@ public static class AttachmentKinds
     public const string CustomerPhoto = "customer-photo";  // foto knyttet til kunden
     public const string CashReceipt   = "cash-receipt";
 
-	public static readonly string[] All = [OrderLine, Claim, CashReceipt];
+	public static readonly string[] All = [OrderLine, Claim, CustomerPhoto, CashReceipt];
 
     public const int MaxBytes = 3 * 1024 * 1024;
     public const int MaxPixels = 1600;

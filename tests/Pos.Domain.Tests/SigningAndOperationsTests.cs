@@ -188,6 +188,7 @@ public class SigningAndOperationsTests
         Assert.Null(AttachmentKinds.FileType(pdf, AttachmentKinds.OrderLine));
         Assert.Null(AttachmentKinds.ImageType(png[..8]));
         Assert.True(AttachmentKinds.IsKnown("cash-receipt"));
+        Assert.True(AttachmentKinds.IsKnown("customer-photo"));
         Assert.True(AttachmentKinds.IsPersonal(AttachmentKinds.CustomerPhoto));
         Assert.Equal((2557, 180), (AttachmentKinds.RetentionDays("cash-receipt"), AttachmentKinds.RetentionDays("x")));
     }
