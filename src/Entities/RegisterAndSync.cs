@@ -35,6 +35,7 @@ public class TenantInfo
         City = City,
         Phone = Phone,
         Email = Email,
+        NextOrderNo = NextOrderNo,
         DbName = DbName,
         CreatedAt = CreatedAt,
         BranchType = BranchType,

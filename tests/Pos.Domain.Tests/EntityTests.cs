@@ -50,8 +50,8 @@ public class EntityTests
         Assert.False(new Company { Status = CompanyStatus.Trial }.IsTrialExpired(Now));
         Assert.False(new Company { Status = CompanyStatus.Active, TrialEndsAt = Now }.IsTrialExpired(Now.AddDays(1)));
         var id = Guid.NewGuid();
-        var company = new TenantInfo { CompanyId = id, Name = "Rens", Cvr = "12345678", City = "Aarhus", BranchType = "renseri", BookingPilot = true, DbName = "t1" }.ToCompany();
-        Assert.Equal((id, "Rens", "12345678", "Aarhus", "renseri", true, "t1"), (company.Id, company.Name, company.Cvr, company.City, company.BranchType, company.BookingPilot, company.DbName));
+        var company = new TenantInfo { CompanyId = id, Name = "Rens", Cvr = "12345678", City = "Aarhus", BranchType = "renseri", BookingPilot = true, DbName = "t1", NextOrderNo = 42 }.ToCompany();
+        Assert.Equal((id, "Rens", "12345678", "Aarhus", "renseri", true, "t1", 42L), (company.Id, company.Name, company.Cvr, company.City, company.BranchType, company.BookingPilot, company.DbName, company.NextOrderNo));
     }
 
     [Fact]
