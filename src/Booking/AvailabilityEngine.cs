@@ -221,9 +221,12 @@ public static class AvailabilityEngine
         // are not merged do not count.
         if (!openings.Any(o => o.Contains(client))) return null; // sits outside opening hours
 
-        // The staff member's working ranges that day (and the next, when the service runs past midnight).
-        var working = WorkingRanges(staff, day, tz);
-        var retainedEnd = client.End;
+        // The staff member's working ranges that day, the day before (a shift that runs past
+        // midnight belongs to the day it started) and the next, when the service or a staff
+        // segment after the client's part runs past midnight.
+        var working = WorkingRanges(staff, day.AddDays(-1), tz);
+        working.AddRange(WorkingRanges(staff, day, tz));
+        var retainedEnd = serviceStart.AddMinutes(plan.Segments.Select(s => s.EndMin).Append(plan.ClientDurationMin).Max());
         // One tick is taken off so a service ending exactly at midnight stays on the same day.
         if (LocalDate(retainedEnd.AddTicks(-1), tz) != day)
             working.AddRange(WorkingRanges(staff, day.AddDays(1), tz));

@@ -163,6 +163,7 @@ public static class Campaigns
                 var wrapper = JsonSerializer.Deserialize<Dictionary<string, List<Campaign>>>(json, Json);
                 list = wrapper?.Values.FirstOrDefault();
             }
+            list?.RemoveAll(c => c is null);
             // A JSON null for a list property overwrites the default, so the lists are restored
             // here; the rest of the code calls .Count on them without null checks.
             foreach (var c in list ?? new())

@@ -77,6 +77,8 @@ public static class ClipCardTypes
         try
         {
             var list = JsonSerializer.Deserialize<List<ClipCardType>>(json, Json) ?? new();
+            // A null entry in the list is dropped like a type without an id.
+            list.RemoveAll(t => t is null);
             foreach (var t in list)
             {
                 // An explicit JSON null replaces the property initializers, so these are reset so

@@ -105,9 +105,9 @@ public static class ErrorClassifier
             if (Has(text, PostgresDownText)) return new ErrorClassification("database", ErrorSeverity.Critical, true, "PostgreSQL svarer ikke");
         }
         // A network exception type downgrades the error to a warning unless the caller already
-        // named one of the operational kinds that are critical by themselves. Those kinds reach
-        // the switch below instead.
-        if (TypeIs(exceptionType, NetworkTypes) && kind is not ("sync-rejected" or "outbox-stuck" or "payment-unknown" or "server-500-spike" or "database" or "disk"))
+        // named one of the kinds that are critical by themselves. Those kinds reach the journal
+        // rule or the switch below instead.
+        if (TypeIs(exceptionType, NetworkTypes) && kind is not ("sync-rejected" or "outbox-stuck" or "payment-unknown" or "server-500-spike" or "database" or "disk" or "journal" or "signing" or "saft" or "chain"))
         {
             return new ErrorClassification("network", ErrorSeverity.Warning, false, "Kun rapport (netværk)");
         }
@@ -139,8 +139,8 @@ public static class ErrorClassifier
         }
 
         if (kind is "printer" or "sms") return new ErrorClassification(kind, ErrorSeverity.Warning, false, "Kun rapport");
-        // A network exception type can reach this line only when the kind is one that the switch
-        // above does not handle, such as "journal", because those return earlier.
+        // A network exception type has already returned above whatever the kind, so here only the
+        // kind "network" is left to match.
         if (kind == "network" || TypeIs(exceptionType, NetworkTypes)) return new ErrorClassification("network", ErrorSeverity.Warning, false, "Kun rapport (netværk)");
         if (kind == "validation" || TypeIs(exceptionType, ValidationTypes)) return new ErrorClassification("validation", ErrorSeverity.Warning, false, "Kun rapport (validering)");
         if (kind is "ui-error" or "server-error") return new ErrorClassification(kind, ErrorSeverity.Error, false, "Kun rapport (programmet kørte videre)");

@@ -27,8 +27,9 @@ public static class TerminalSuppliers
 
     public const int S5DefaultPort = 8080;
 
-    /// <summary>The supplier a flavor token names, or null when it names none.</summary>
-    public static TerminalSupplier? FromFlavor(string? flavor) => flavor?.Trim().ToLowerInvariant() switch
+    /// <summary>The supplier a flavor's first token names (Verifone_Production → Verifone), or
+    /// null when it names none.</summary>
+    public static TerminalSupplier? FromFlavor(string? flavor) => flavor?.Trim().Split('_')[0].ToLowerInvariant() switch
     {
         "verifone" => TerminalSupplier.Verifone,
         "s5" => TerminalSupplier.S5,

@@ -45,6 +45,7 @@ public static class GiftCardProviders
         try
         {
             var list = JsonSerializer.Deserialize<List<GiftCardProvider>>(json, Json) ?? new();
+            list.RemoveAll(p => p is null);
             // Null fields from the JSON are turned into empty strings, so IsValidCode and Sku
             // never see null.
             foreach (var p in list) { p.Name ??= ""; p.Code ??= ""; p.Purpose = GiftCardPurposes.Normalize(p.Purpose); }

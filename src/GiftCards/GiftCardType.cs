@@ -91,6 +91,7 @@ public static class GiftCardTypes
             // A JSON "null" literal deserializes to null, so it is read as an empty list rather
             // than failing.
             var list = JsonSerializer.Deserialize<List<GiftCardType>>(json, Json) ?? new();
+            list.RemoveAll(t => t is null);
             foreach (var t in list)
             {
                 // Løst skrevet JSON kan udelade felter — normaliser til tomme værdier.

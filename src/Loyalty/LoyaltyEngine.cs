@@ -176,11 +176,12 @@ public static class LoyaltyEngine
                         long value = targets[i].UnitPriceOre * targets[i].Qty;
                         // The last line gets the remainder, so the parts sum to exactly left. For
                         // example, 1000 off over 300 and 700 gives 300 and 700. The clamp to the
-                        // line's value can still leave part of it ungiven.
+                        // line's value can still leave part of it ungiven, and the clamp to what is
+                        // left keeps lines rounded up from giving more than the reward.
                         long discount = i == targets.Count - 1
                             ? left - given
                             : (long)Math.Round((decimal)left * value / total, MidpointRounding.AwayFromZero);
-                        discount = Math.Clamp(discount, 0, value);
+                        discount = Math.Clamp(discount, 0, Math.Min(value, left - given));
                         given += discount;
                         if (discount > 0) parts.Add(new LoyaltyRewardPart(targets[i].Key, discount, false));
                     }

@@ -39,6 +39,7 @@ public static class LoyaltyPrograms
         {
             // A JSON literal null deserializes to null and is read as an empty list.
             var list = JsonSerializer.Deserialize<List<LoyaltyProgram>>(json!, Json) ?? [];
+            list.RemoveAll(p => p is null);
             foreach (var p in list)
             {
                 p.GroupIds ??= [];

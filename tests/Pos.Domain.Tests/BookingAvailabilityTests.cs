@@ -105,6 +105,19 @@ public class BookingAvailabilityTests
     }
 
     [Fact]
+    public void OvernightShiftCountsOnBothSidesOfMidnight()
+    {
+        // Open Monday 20:00 to 02:00; 00:30 on Tuesday is 23:30 UTC on Monday.
+        var late = new ShopHours([(1, 20 * 60, 26 * 60)]);
+        var oneBlock = new StaffAvailability { StaffId = Anna, Working = [new WorkBlock(1, 20 * 60, 26 * 60)] };
+        Assert.NotNull(AvailabilityEngine.TryPlace(Input([oneBlock], late), Utc(5, 23, 30)));
+        // The buffer after a 23:15 service runs into Tuesday's half of a split shift.
+        var split = new StaffAvailability { StaffId = Anna, Working = [new WorkBlock(1, 20 * 60, 24 * 60), new WorkBlock(2, 0, 2 * 60)] };
+        var buffered = SegmentPlanner.Plan(new ServiceSpec(Item, [new SegmentSpec(SegmentKind.Active, 30)], BufferAfterMin: 30));
+        Assert.Equal(Utc(5, 23, 15), AvailabilityEngine.TryPlace(Input([split], late, plan: buffered), Utc(5, 22, 15))!.Allocations[^1].End);
+    }
+
+    [Fact]
     public void SpringForwardDaySkipsTheMissingHour()
     {
         // Sunday 29 March 2026: 02:00 local jumps to 03:00.

@@ -77,7 +77,7 @@ public class CampaignAndCardTests
     [Fact]
     public void CampaignSettingsReadAndValidate()
     {
-        var list = Campaigns.FromJsonOrEmpty($"{{\"campaigns\":[{{\"id\":\"{X}\",\"Name\":\"Tre for to\",\"itemIds\":null,\"groupIds\":[\"{Y}\"],\"category\":\" \"}}]}}");
+        var list = Campaigns.FromJsonOrEmpty($"{{\"campaigns\":[{{\"id\":\"{X}\",\"Name\":\"Tre for to\",\"itemIds\":null,\"groupIds\":[\"{Y}\"],\"category\":\" \"}},null]}}");
         Assert.Equal(("Tre for to", "rabat", 0), (list[0].Name, list[0].Category, list[0].ItemIds.Count));
         Assert.Empty(Campaigns.Validate(list));
         Assert.Equal(X, Campaigns.FromJsonOrEmpty(Campaigns.ToJson(list))[0].Id);
@@ -151,7 +151,7 @@ public class CampaignAndCardTests
         Assert.True(ClipCardNumbers.IsCardNumber(generated.ToLowerInvariant()));
         Assert.Equal("K000 0000 001K", ClipCardNumbers.Display("K0000000001K"));
 
-        var types = ClipCardTypes.FromJsonOrEmpty($"[{{\"id\":\"{X}\",\"name\":\"Klip\",\"price\":999.995,\"maxValue\":100,\"groupIds\":null,\"itemIds\":[\"{Y}\"]}},{{\"name\":\"uden id\"}}]");
+        var types = ClipCardTypes.FromJsonOrEmpty($"[{{\"id\":\"{X}\",\"name\":\"Klip\",\"price\":999.995,\"maxValue\":100,\"groupIds\":null,\"itemIds\":[\"{Y}\"]}},{{\"name\":\"uden id\"}},null]");
         var type = Assert.Single(types);
         Assert.Equal((100000L, (long?)10000), (type.PriceOre, type.MaxValueOre));
         Assert.True(type.Covers(Y, null));

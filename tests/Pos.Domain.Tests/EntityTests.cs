@@ -220,6 +220,8 @@ public class EntityTests
         Assert.Equal(TerminalSupplier.S5, TerminalSuppliers.FromFlavor(" S5 "));
         Assert.Equal(TerminalSupplier.S5, TerminalSuppliers.Effective(new TerminalDevice { AppFlavor = "s5" }));
         Assert.Equal(TerminalSupplier.Verifone, TerminalSuppliers.Effective(new TerminalDevice()));
+        Assert.Equal(TerminalSupplier.S5, TerminalSuppliers.Effective(new TerminalDevice { AppFlavor = "S5_Production" }));
+        Assert.Equal("Terminalen er en Verifone, men står som S5 (PAX)", TerminalSuppliers.Mismatch(new TerminalDevice { Supplier = TerminalSupplier.S5, AppFlavor = "Verifone_Production" }));
         Assert.Equal("Terminalen er en Verifone, men står som S5 (PAX)", TerminalSuppliers.Mismatch(new TerminalDevice { Supplier = TerminalSupplier.S5, AppFlavor = "verifone" }));
         Assert.Null(TerminalSuppliers.Mismatch(new TerminalDevice { Supplier = TerminalSupplier.S5, AppFlavor = "unknown" }));
     }

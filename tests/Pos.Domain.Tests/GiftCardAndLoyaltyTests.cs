@@ -43,7 +43,7 @@ public class GiftCardAndLoyaltyTests
         Assert.Equal("Gave (valgfrit beløb)", GiftCardTypes.ItemName(type, null));
         Assert.Equal("Gave 99,99 kr", GiftCardTypes.ItemName(type, 99.985m));
 
-        var read = GiftCardTypes.FromJsonOrEmpty($"[{{\"id\":\"{A}\",\"name\":\"Gave\",\"values\":[200],\"purpose\":\"weird\",\"items\":null}},{{\"name\":\"uden id\"}}]");
+        var read = GiftCardTypes.FromJsonOrEmpty($"[{{\"id\":\"{A}\",\"name\":\"Gave\",\"values\":[200],\"purpose\":\"weird\",\"items\":null}},{{\"name\":\"uden id\"}},null]");
         Assert.Equal(("single", 0), (Assert.Single(read).Purpose, read[0].Items.Count));
         Assert.Empty(GiftCardTypes.Validate(read));
         Assert.Equal(A, GiftCardTypes.FromJsonOrEmpty(GiftCardTypes.ToJson(read))[0].Id);
@@ -64,7 +64,7 @@ public class GiftCardAndLoyaltyTests
         Assert.False(GiftCardProviders.IsValidCode("1ABC"));
         Assert.False(GiftCardProviders.IsValidCode("abc"));
         Assert.False(GiftCardProviders.IsValidCode("ABCDEFGHIJKLM"));
-        var read = GiftCardProviders.FromJsonOrEmpty($"[{{\"id\":\"{A}\",\"name\":\"Udbyder\",\"code\":\"UDB\",\"purpose\":null}}]");
+        var read = GiftCardProviders.FromJsonOrEmpty($"[{{\"id\":\"{A}\",\"name\":\"Udbyder\",\"code\":\"UDB\",\"purpose\":null}},null]");
         Assert.Equal(("single", "GAVEKORT-UDB"), (read[0].Purpose, read[0].Sku));
         Assert.Empty(GiftCardProviders.Validate(read));
         Assert.Empty(GiftCardProviders.FromJsonOrEmpty("x"));
@@ -208,7 +208,7 @@ public class GiftCardAndLoyaltyTests
     [Fact]
     public void LoyaltySettingsAndMemberCodes()
     {
-        var read = LoyaltyPrograms.FromJsonOrEmpty($"[{{\"id\":\"{A}\",\"name\":\"Klub\",\"counter\":\"stars\",\"reward\":null,\"groupIds\":null}},{{\"name\":\"uden id\"}}]");
+        var read = LoyaltyPrograms.FromJsonOrEmpty($"[{{\"id\":\"{A}\",\"name\":\"Klub\",\"counter\":\"stars\",\"reward\":null,\"groupIds\":null}},{{\"name\":\"uden id\"}},null]");
         Assert.Equal(("visits", "freeItem", 0), (Assert.Single(read).Counter, read[0].Reward, read[0].GroupIds.Count));
         Assert.Empty(LoyaltyPrograms.Validate(read));
         Assert.Equal(A, LoyaltyPrograms.FromJsonOrEmpty(LoyaltyPrograms.ToJson(read))[0].Id);

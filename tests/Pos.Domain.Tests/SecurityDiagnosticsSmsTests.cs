@@ -123,6 +123,7 @@ public class SecurityDiagnosticsSmsTests
         Assert.Equal(new ErrorClassification("signing", ErrorSeverity.Critical, true, "Fejl i journal, signering, SAF-T eller signaturkæde"), ErrorClassifier.Classify("ui-error", "NullReferenceException", "x", stack));
         Assert.Equal("journal", ErrorClassifier.Classify("error", null, null, "   at Pos.Windows.Data.OutboxCleanup.Run()").Kind);
         Assert.Equal("chain", ErrorClassifier.Classify("chain", null, null, null).Kind);
+        Assert.Equal(new ErrorClassification("journal", ErrorSeverity.Critical, true, "Fejl i journal, signering, SAF-T eller signaturkæde"), ErrorClassifier.Classify("journal", "System.TimeoutException", "x", null));
         Assert.Equal(new ErrorClassification("disk", ErrorSeverity.Critical, true, "Disken er over 90 % fuld"), ErrorClassifier.Classify("disk", null, null, null));
         Assert.Equal(new ErrorClassification("validation", ErrorSeverity.Warning, false, "Kun rapport (validering)"), ErrorClassifier.Classify("error", "System.ArgumentNullException", "x", null));
         Assert.Equal(new ErrorClassification("printer", ErrorSeverity.Warning, false, "Kun rapport"), ErrorClassifier.Classify("printer", null, null, null));
