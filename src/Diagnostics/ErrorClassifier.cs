@@ -105,9 +105,9 @@ public static class ErrorClassifier
             if (Has(text, PostgresDownText)) return new ErrorClassification("database", ErrorSeverity.Critical, true, "PostgreSQL svarer ikke");
         }
         // A network exception type downgrades the error to a warning unless the caller already
-        // named one of the kinds that are critical by themselves. Those kinds reach the journal
-        // rule or the switch below instead.
-        if (TypeIs(exceptionType, NetworkTypes) && kind is not ("sync-rejected" or "outbox-stuck" or "payment-unknown" or "server-500-spike" or "database" or "disk" or "journal" or "signing" or "saft" or "chain"))
+        // named one of the kinds that are critical by themselves (ErrorKinds.Critical). Those
+        // reach the journal rule or the switch below instead.
+        if (TypeIs(exceptionType, NetworkTypes) && !IsCriticalKind(kind))
         {
             return new ErrorClassification("network", ErrorSeverity.Warning, false, "Kun rapport (netværk)");
         }
