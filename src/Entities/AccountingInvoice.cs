@@ -1,6 +1,6 @@
 namespace Pos.Domain.Entities;
 
-/// <summary>A sales invoice in the accounting software — the SPEC §30.16 document model.
+/// <summary>A sales invoice in the accounting software.
 /// A voucher records completed sales directly in the ledger; an invoice lets the merchant
 /// review it (Draft), correct it, emit it with a real number (Posted), and track payment
 /// (Paid) — whether the sale was cash or against account.</summary>
@@ -14,7 +14,7 @@ public class AccountingInvoice
     /// </summary>
     public string Provider { get; set; } = "";
 
-    /// <summary>Draft → Posted → Paid (an unsaved draft deletes outright; §30.16.1).</summary>
+    /// <summary>Draft → Posted → Paid (an unsaved draft deletes outright).</summary>
     public string Status { get; set; } = "Draft";
     public string? ExternalId { get; set; }
     /// <summary>Provider's invoice number — only set once posted.</summary>

@@ -1,6 +1,6 @@
 namespace Pos.Domain.Entities;
 
-/// <summary>An accounting console action — for the back office's audit trail (§30.13.5).</summary>
+/// <summary>An accounting console action — for the back office's audit trail.</summary>
 public class AccountingLogEntry
 {
     /// <summary>

@@ -2,7 +2,7 @@ namespace Pos.Domain.Entities;
 
 /// <summary>A change a local admin staged for the merchant, against a head they had. The
 /// merchant applies it through the normal path — it arrives as an ordinary write, under the
-/// merchant's identity — and the answer comes back to the register (SPEC §30.14.10).</summary>
+/// merchant's identity — and the answer comes back to the register.</summary>
 public class AdminChange
 {
     public Guid Id { get; set; }                       // generated on the register

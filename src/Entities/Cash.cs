@@ -2,7 +2,7 @@ namespace Pos.Domain.Entities;
 
 /// <summary>
 /// A committed cash register transaction — an immutable journal line.
-/// Stored as JSON wire objects matching the SET Go TransRecord / Transaction DTOs (§4.3.5, §4.3.6).
+/// Stored as JSON wire objects matching the SET Go TransRecord / Transaction DTOs.
 /// </summary>
 public class CashTransaction
 {
@@ -33,23 +33,22 @@ public class CashTransaction
     /// </summary>
     public string Signature { get; set; } = "";        // Base64 RSA
     public string KeyVersion { get; set; } = "";
-    public string CertificateData { get; set; } = "";  // Base64 cert DER (issue #25 fix 11)
+    public string CertificateData { get; set; } = "";  // Base64 cert DER
     /// <summary>
     /// Reordering or editing committed rows breaks the chain, since each row signs over its
     /// predecessor.
     /// </summary>
     public string PreviousSignature { get; set; } = "0";
     public Guid? CustomerId { get; set; }        // optional customer, for repeat customers and per-customer history
-    public Guid? OrderId { get; set; }           // counter orders (/ordrer): the orders row this sale paid for (SPEC §18.5)
+    public Guid? OrderId { get; set; }           // counter orders (/ordrer): the orders row this sale paid for
     /// <summary>
     /// Copied for display only; join on OrderId.
     /// </summary>
-    public string? OrderNo { get; set; }         // denormalised ord_no from the orders row (SPEC §18.5.3), NOT a join key
-    /// <summary>Service transaction (SPEC §17.15.4): the appointment this sale
+    public string? OrderNo { get; set; }         // denormalised ord_no from the orders row, NOT a join key
+    /// <summary>Service transaction: the appointment this sale
     /// closed. ONE-DIRECTIONAL reference like OrderId — the appointment points at the
-    /// transaction (Appointment.CompletedTransactionId) and no longer vice versa
-    /// (§30.14.6); a pointer back from the transaction row can come later, when
-    /// something wants to ask (§30.6.2).</summary>
+    /// transaction (Appointment.CompletedTransactionId) and no longer vice versa; a pointer back from the transaction row can come later, when
+    /// something wants to ask.</summary>
     public Guid? AppointmentId { get; set; }
 
     /// <summary>The register's final receipt text for this sale — what was printed (or, from the
@@ -117,8 +116,8 @@ public class TransactionLine
     public string? DiscountLabel { get; set; }      // wire: discount_label — SET Feature 7
     public string? DiscountCategory { get; set; }   // wire: discount_category — SET Feature 7
 
-    /// <summary>Register-side audit only: the discount preset a sale line was priced from (SPEC
-    /// §11.2 calc=27), so the cash report credits the right preset even when several share a
+    /// <summary>Register-side audit only: the discount preset a sale line was priced from,
+    /// so the cash report credits the right preset even when several share a
     /// SET discount category. Not part of the SET wire format.</summary>
     public Guid? DiscountPresetId { get; set; }
     public Guid? CampaignId { get; set; }
@@ -145,7 +144,7 @@ public class TransactionTip
 /// <summary>
 /// One payment of a cash transaction — mirrors Go TransactionPayment.
 /// <see cref="PaymentType"/> maps 1:1 to the SET numeric <c>payment_type</c> codes
-/// (1 Cash … 7 CustomerAccount; SET_SIGNING_SPEC.md §3.2) via <see cref="Pos.Domain.Enums.PaymentType"/>.
+/// (1 Cash … 7 CustomerAccount) via <see cref="Pos.Domain.Enums.PaymentType"/>.
 /// </summary>
 public class TransactionPayment
 {
@@ -164,34 +163,34 @@ public class TransactionPayment
     /// <summary>
     /// Only set when PaymentType is the customer-account type.
     /// </summary>
-    public Guid? CustomerId { get; set; }        // payment_type 7 only (phase 4 §5.1)
+    public Guid? CustomerId { get; set; }        // payment_type 7 only
 
-    /// <summary>Terminal authorisation code (SPEC §9.10.3) — kept for reprints and
+    /// <summary>Terminal authorisation code — kept for reprints and
     /// Journalnote; null on manual card payments and on terminal failure (Fil).</summary>
     public string? AuthCode { get; set; }
 
-    /// <summary>Terminal serial, from the start request or ack (SPEC §9.5.5) — hardware
+    /// <summary>Terminal serial, from the start request or ack — hardware
     /// context for the owner looking back, like <see cref="CardBrand"/>; device-local.</summary>
     public string? TerminalId { get; set; }
 
-    /// <summary>The terminal session's card currency (SPEC §10.2.3, §30.10.3) — visa rail:
+    /// <summary>The terminal session's card currency — visa rail:
     /// the card's own currency for a multi-currency card, or the fallback one
     /// (<see cref="ForeignCurrency"/> again when set in the engine). A fact, not a preference.</summary>
     public string? CardCurrency { get; set; }
 
-    /// <summary>The terminal's signed receipts as whole strings (SPEC §9.10.3): kept verbatim
+    /// <summary>The terminal's signed receipts as whole strings: kept verbatim
     /// so Journalnote reprints them literally, never reassembled from fields.</summary>
     public string? MerchantReceipt { get; set; }
     public string? CustomerReceipt { get; set; }
 
-    /// <summary>The terminal session's id (SPEC §9.5.6) — claimed by the start request's
+    /// <summary>The terminal session's id — claimed by the start request's
     /// ClientRequestId; the offline gas station's parked answer joins back here.</summary>
     public Guid? TerminalRequestId { get; set; }
 
-    /// <summary>Foreign cash (SPEC §10.2.3): the currency offered at the box, and the
+    /// <summary>Foreign cash: the currency offered at the box, and the
     /// tendered amount IN it — minor units, two decimals for both ISK and EUR.
     /// <see cref="AmountOre"/> stays the DKK extent of the credit (the amount credited). The
-    /// three fields are each set or all absent (m39); null on every ordinary row.</summary>
+    /// three fields are each set or all absent; null on every ordinary row.</summary>
     public string? ForeignCurrency { get; set; }
     /// <summary>
     /// ForeignCurrency, ForeignAmountMinor and ExchangeRate are set together or all left null.
@@ -200,7 +199,7 @@ public class TransactionPayment
     /// <summary>Units of the foreign currency per krone (kursus), captured at payment.</summary>
     public decimal? ExchangeRate { get; set; }
 
-    /// <summary>What went back in Danish krone and øre (SPEC §10.2.3, m50): the surplus when a
+    /// <summary>What went back in Danish krone and øre: the surplus when a
     /// foreign note is tendered above what a sale costs converts like the sale, surplus and all,
     /// so this stores the change DENOMINATION IN the foreign currency works out — handed over
     /// in krone when the till holds them, so this column is then None. Null on

@@ -1,6 +1,6 @@
 namespace Pos.Domain.Entities;
 
-/// <summary>One named maintenance step and when it last ran and what it did (SPEC §25.7).</summary>
+/// <summary>One named maintenance step and when it last ran and what it did.</summary>
 public class MaintenanceStep
 {
     /// <summary>

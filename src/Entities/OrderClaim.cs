@@ -1,13 +1,13 @@
 namespace Pos.Domain.Entities;
 
-/// <summary>An open claim on an order line, and the redo order opened because of it (SPEC §22.16).</summary>
+/// <summary>An open claim on an order line, and the redo order opened because of it.</summary>
 public class OrderClaim
 {
     public Guid Id { get; set; }
     public Guid CompanyId { get; set; }
     public Guid ShopId { get; set; }
     /// <summary>The disputed order is settled against what it was paid — refunding is
-    /// outside this phase, but the reference is kept.</summary>
+    /// not done here, but the reference is kept.</summary>
     public Guid OrderId { get; set; }
     public string OrderNo { get; set; } = "";
     public string? OrderRegisterId { get; set; }
@@ -26,7 +26,7 @@ public class OrderClaim
     public string? CustomerName { get; set; }
     public string? CustomerPhone { get; set; }
 
-    /// <summary>What the clerk said to the customer — the outcome is phone-call borne (§22.16.4).</summary>
+    /// <summary>What the clerk said to the customer — the outcome is phone-call borne.</summary>
     public string? OutcomeNote { get; set; }
     /// <summary>
     /// RedoOrderId and RedoOrderNo are set together when a redo order is opened.

@@ -1,7 +1,7 @@
 namespace Pos.Domain.Entities;
 
 /// <summary>
-/// A non-transaction register event — log-in, Z, Total, ±Kasse, System (SET §4.3.X).
+/// A non-transaction register event — log-in, Z, Total, ±Kasse, System.
 /// Stored as JSON wire objects matching the SET Go RegisterEvent / Event DTOs.
 /// RegisterId is denormalized here (the SET Go Event has no register_id — not added).
 /// </summary>

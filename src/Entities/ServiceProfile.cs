@@ -1,27 +1,27 @@
 namespace Pos.Domain.Entities;
 
-/// <summary>The scheduling extension of a catalog item (service) — never on Item itself (SPEC §17.9.1, §17.15.4).</summary>
+/// <summary>The scheduling extension of a catalog item (service) — never on Item itself.</summary>
 public class ServiceProfile : SyncEntity
 {
     public Guid Id { get; set; }
     public Guid CompanyId { get; set; }
     public Guid ItemId { get; set; }
-    /// <summary>Only PaymentMode.Prepaid is bookable online (SPEC §17.1, §17.2.5 — three-layer guard).</summary>
+    /// <summary>Only PaymentMode.Prepaid is bookable online.</summary>
     public bool BookableOnline { get; set; }
     public string? OnlineName { get; set; }
     public string? OnlineDescription { get; set; }
-    /// <summary>Minutes the day must leave empty before a booking — cleaning etc. (SPEC §17.8.4, §17.15.4).</summary>
+    /// <summary>Minutes the day must leave empty before a booking — cleaning etc.</summary>
     public int BufferBeforeMin { get; set; }
     public int BufferAfterMin { get; set; }
-    /// <summary>Overbooking guard for 'where there are no hours' categories (SPEC §17.3.2).</summary>
+    /// <summary>Overbooking guard for 'where there are no hours' categories.</summary>
     public int? MaxPerDay { get; set; }
     public bool IsActive { get; set; } = true;
     public int SortOrder { get; set; }
-    /// <summary>Free text shown above the service on the public page; null parks it with the rest (SPEC §17.12).</summary>
+    /// <summary>Free text shown above the service on the public page; null parks it with the rest.</summary>
     public string? CategoryLabel { get; set; }
-    /// <summary>User-built cancellation rules (SPEC §17.17.5.5); null = same foot as a prepaid one.</summary>
+    /// <summary>User-built cancellation rules; null = same foot as a prepaid one.</summary>
     public Guid? PaymentPolicyId { get; set; }
-    /// <summary>A chemical-treatment service gated by a patch test (SPEC §20.3, §20.4.7).</summary>
+    /// <summary>A chemical-treatment service gated by a patch test.</summary>
     public bool RequiresPatchTest { get; set; }
     /// <summary>
     /// Only meaningful when RequiresPatchTest is set.
@@ -29,7 +29,7 @@ public class ServiceProfile : SyncEntity
     public int? PatchTestValidDays { get; set; }
     public int? PatchTestMinHours { get; set; }
     /// <summary>"Wait a while and come back" — standing on the service's own maintenance
-    /// interval (SPEC Annex B.2): the number of weeks the appointment offers ahead, and what
+    /// interval: the number of weeks the appointment offers ahead, and what
     /// the public page's list shows. Null = no recommendation.</summary>
     public int? RecommendedIntervalWeeks { get; set; }
     /// <summary>
@@ -39,7 +39,7 @@ public class ServiceProfile : SyncEntity
     public List<ServiceSegment> Segments { get; set; } = new();
 }
 
-/// <summary>A slice of a service's busy window, much the same as Work or Time (SPEC §17.5, §17.15.5). Auxiliary rows; the parent's changeSeq ratchets on their behalf.</summary>
+/// <summary>A slice of a service's busy window, much the same as Work or Time. Auxiliary rows; the parent's changeSeq ratchets on their behalf.</summary>
 public class ServiceSegment
 {
     public Guid Id { get; set; }

@@ -1,9 +1,9 @@
 namespace Pos.Domain.Entities;
 
-/// <summary>A specialist level (SPEC §17.6) — a company-owned list of who knows what and
+/// <summary>A specialist level — a company-owned list of who knows what and
 /// what a service costs by skill: junior, senior, master, and whatever the merchant calls
 /// it. Catalog data, like ResourceType: entered in the back office, only the owning
-/// company's registers get it; registers read it and never push it (§17.15.4, §17.16.4).</summary>
+/// company's registers get it; registers read it and never push it.</summary>
 public class StaffLevel : SyncEntity
 {
     public Guid Id { get; set; }
@@ -12,10 +12,10 @@ public class StaffLevel : SyncEntity
     public int SortOrder { get; set; }
 }
 
-/// <summary>A service's price by specialist level (SPEC §17.6) — the relational model:
+/// <summary>A service's price by specialist level — the relational model:
 /// no per-column caps, every level <c>Services</c> has is one row here. A level with no
 /// row for the service simply cannot provide it. Auxiliary row: bookkeeping, never
-/// pushed (§17.15.4), the same shape as <c>ServiceSegment</c>.</summary>
+/// pushed, the same shape as <c>ServiceSegment</c>.</summary>
 public class ServiceLevelPrice
 {
     public Guid Id { get; set; }
@@ -23,12 +23,12 @@ public class ServiceLevelPrice
     public Guid StaffLevelId { get; set; }
     /// <summary>What this level is charged for the service, øre. Null: only the base price.</summary>
     public long? PriceOre { get; set; }
-    /// <summary>Percentage of the service's segment durations (SPEC §17.7) — a specialist
+    /// <summary>Percentage of the service's segment durations — a specialist
     /// level paints faster. 50-150; the base length when 100.</summary>
     public int DurationPct { get; set; } = 100;
 }
 
-/// <summary>The scheduling extension of a clerk (SPEC §17.9.2) — present only where the
+/// <summary>The scheduling extension of a clerk — present only where the
 /// employee is a staff member. Rows exist from creation; the
 /// flag decides, not the row's presence, so clearing it is a no-op that never erases the
 /// schedule. All fields are catalog data: pushed, version-checked, pulled.</summary>
@@ -38,19 +38,18 @@ public class StaffProfile : SyncEntity
     public Guid CompanyId { get; set; }
     public Guid ClerkId { get; set; }
     public string PublicName { get; set; } = "";
-    /// <summary>"#RRGGBB" — the only JSON encoding picker colour has (SPEC §17.15.6, BE-5).</summary>
+    /// <summary>"#RRGGBB" — the only JSON encoding picker colour has.</summary>
     public string ColorHex { get; set; } = "#4F7CAC";
     public bool BookableOnline { get; set; } = true;
-    /// <summary>Specialist level (SPEC §17.6) — pricing only.</summary>
+    /// <summary>Specialist level — pricing only.</summary>
     public Guid? StaffLevelId { get; set; }
     public bool IsActive { get; set; } = true;
     public int SortOrder { get; set; }
-    /// <summary>"Flexible staff": the shops this specialist works at (SPEC §17.15.4).</summary>
+    /// <summary>"Flexible staff": the shops this specialist works at.</summary>
     public List<Guid> ShopIds { get; set; } = new();
 }
 
-/// <summary>Which services a specialist offers, with the price override (SPEC §17.6.1,
-/// C-5). Auxiliary row — not a SyncEntity: the parent's changeSeq ratchets on its behalf.
+/// <summary>Which services a specialist offers, with the price override. Auxiliary row — not a SyncEntity: the parent's changeSeq ratchets on its behalf.
 /// <c>PriceOverrideOre</c> null means the catalog item's own price.</summary>
 public class StaffSkill
 {
@@ -62,12 +61,12 @@ public class StaffSkill
     /// </summary>
     public long? PriceOverrideOre { get; set; }
     /// <summary>The specialist's percentage on top of the service's specialist-level
-    /// duration (SPEC §17.6.4). Null = the level's value.</summary>
+    /// duration. Null = the level's value.</summary>
     public int? DurationPct { get; set; }
 }
 
-/// <summary>One weekly-template line: "mon 09:00-13:00" (SPEC §17.9.2). Auxiliary row;
-/// the validity dates are deliberately unused in this phase (§17.15.4).</summary>
+/// <summary>One weekly-template line: "mon 09:00-13:00". Auxiliary row;
+/// the validity dates are deliberately unused.</summary>
 public class WorkingHours
 {
     public Guid Id { get; set; }
@@ -82,14 +81,13 @@ public class WorkingHours
     public int StartMin { get; set; }
     public int EndMin { get; set; }
     /// <summary>
-    /// Stored but not consulted in this phase, so setting them does not restrict the template.
+    /// Stored but not consulted, so setting them does not restrict the template.
     /// </summary>
     public DateOnly? ValidFrom { get; set; }
     public DateOnly? ValidTo { get; set; }
 }
 
-/// <summary>Vacation/closure/sick block (SPEC §17.9.2). Dual-written like appointments
-/// (§17.16.4): register UX then web UX.</summary>
+/// <summary>Vacation/closure/sick block. Dual-written like appointments: register UX then web UX.</summary>
 public class StaffAbsence
 {
     public Guid Id { get; set; }
@@ -105,7 +103,7 @@ public class StaffAbsence
     public DateTime CreatedAt { get; set; } = DateTime.UtcNow;
 }
 
-/// <summary>A kind of resource a business has — table, mixing bowl, cupping, planner, drying rack — entered by the merchant (SPEC §17.5.4). The supply side of segments routed through non-clerk capacity (§17.5.1).</summary>
+/// <summary>A kind of resource a business has — table, mixing bowl, cupping, planner, drying rack — entered by the merchant. The supply side of segments routed through non-clerk capacity.</summary>
 public class ResourceType
 {
     public Guid Id { get; set; }
@@ -115,7 +113,7 @@ public class ResourceType
     public bool IsDeleted { get; set; }
 }
 
-/// <summary>A bookable object running in parallel — owned by a shop, changes arrive pinned to a shop (SPEC §17.5.4, §17.15.4).</summary>
+/// <summary>A bookable object running in parallel — owned by a shop, changes arrive pinned to a shop.</summary>
 public class Resource
 {
     public Guid Id { get; set; }
@@ -128,50 +126,46 @@ public class Resource
     /// </summary>
     public bool Active { get; set; } = true;
 
-    /// How many appointments the object runs at once (SPEC §17.5.4,
-    /// phase 7): 1 the table, k the k-seater — the bounded-n umbrella,
-    /// concurrent already-paid appointments counted against it
-    /// (§17.15.5). Register-admin owned, so required at the push
-    /// boundary (§30.14.7). The default exists for entity hygiene
-    /// (§30.4.8).
+    /// How many appointments the object runs at once: 1 the table, k the k-seater — the bounded-n umbrella,
+    /// concurrent already-paid appointments counted against it. Register-admin owned, so required at the push
+    /// boundary. The default exists for entity hygiene.
     public int SeatCapacity { get; set; } = 1;
 }
 
-/// <summary>Aggregate root of a booking (SPEC §17.13.2): one row per person who
-/// turns up, holding the original data — composition changes rebook instead
-/// (§17.13.2, §17.15.4).</summary>
+/// <summary>Aggregate root of a booking: one row per person who
+/// turns up, holding the original data — composition changes rebook instead.</summary>
 public class Appointment
 {
     public Guid Id { get; set; }
     public Guid CompanyId { get; set; }
     public Guid ShopId { get; set; }
-    /// <summary>Null for Walk-in lines — over-the-counter work mirrored into the model (SPEC §17.9.5).</summary>
+    /// <summary>Null for Walk-in lines — over-the-counter work mirrored into the model.</summary>
     public Guid? CustomerId { get; set; }
     /// <summary>
     /// New appointments start Booked; CancelledAt, NoShowAt and CompletedAt mark the later states.
     /// </summary>
     public Pos.Domain.Booking.AppointmentStatus Status { get; set; } = Pos.Domain.Booking.AppointmentStatus.Booked;
     public AppointmentChannel Channel { get; set; }
-    /// <summary>The whole order's span — ratchets to its segments' union, buffers excluded (SPEC §17.15.3).</summary>
+    /// <summary>The whole order's span — ratchets to its segments' union, buffers excluded.</summary>
     public DateTime StartsAt { get; set; }
     public DateTime EndsAt { get; set; }
-    /// <summary>Hashed manage link (SPEC §17.12.7). Struck at cancellation and fresh at rebooking.</summary>
+    /// <summary>Hashed manage link. Struck at cancellation and fresh at rebooking.</summary>
     public string? ManageTokenHash { get; set; }
-    /// <summary>The terms the customer typed at booking (SPEC §17.12.5) — kept on the person.</summary>
+    /// <summary>The terms the customer typed at booking — kept on the person.</summary>
     public string? TermsDocumentVersion { get; set; }
-    /// <summary>The prepaid conditions as offered at booking (SPEC §17.17.7): decided once,
+    /// <summary>The prepaid conditions as offered at booking: decided once,
     /// then held, so cancelling later plays the cancellation's own terms back.</summary>
     public string? PolicySnapshotJson { get; set; }
     public string? CustomerNote { get; set; }
     public string? InternalNote { get; set; }
-    /// <summary>Back-link to the original booking on a rebooking (SPEC §17.13.2), kept over time.</summary>
+    /// <summary>Back-link to the original booking on a rebooking, kept over time.</summary>
     public Guid? RebookedFromId { get; set; }
-    /// <summary>Optjenings-ordre-account (SPEC §17.4.7, §17.17.10): who booked, on the company's
-    /// own dime. Null for a guest line. Group appointments books per customer (§17.10.6),
+    /// <summary>Optjenings-ordre-account: who booked, on the company's
+    /// own dime. Null for a guest line. Group appointments books per customer,
     /// so this sits beside CustomerId rather than replacing it.</summary>
     public Guid? BookingAccountId { get; set; }
     /// <summary>One value per submission of a repeating order, linking its backing rows —
-    /// cancel-all-in-series (SPEC §17.11.10, §17.15.5). Null for a one-off booking.</summary>
+    /// cancel-all-in-series. Null for a one-off booking.</summary>
     public Guid? RecurrenceGroup { get; set; }
     public DateTime? CheckedInAt { get; set; }
     public DateTime? CompletedAt { get; set; }
@@ -181,7 +175,7 @@ public class Appointment
     /// </summary>
     public Guid? CompletedTransactionId { get; set; }
     /// <summary>The settlement's string TransId (for legacy register_id+trans_id bridges) — set
-    /// by the hybrid settle endpoint that wrote a CashTransaction on the web leg (SPEC §17.16.4).
+    /// by the hybrid settle endpoint that wrote a CashTransaction on the web leg.
     /// Null on the TX leg, where <see cref="CompletedTransactionId"/> is the source of truth.</summary>
     public string? CompletedTransId { get; set; }
     public DateTime? CancelledAt { get; set; }
@@ -193,7 +187,7 @@ public class Appointment
     public string CreatedBy { get; set; } = "";
     public DateTime CreatedAt { get; set; } = DateTime.UtcNow;
     public DateTime UpdatedAt { get; set; } = DateTime.UtcNow;
-    /// <summary>Counts real edits only — link stamping steers around it, as on Customer (SPEC §17.15.4).</summary>
+    /// <summary>Counts real edits only — link stamping steers around it, as on Customer.</summary>
     public int Revision { get; set; }
     /// <summary>
     /// ChangeSeq also covers child rows that have no sequence of their own.
@@ -212,15 +206,12 @@ public class AppointmentService
     public int Seq { get; set; }
     public Guid ItemId { get; set; }
     public Guid StaffProfileId { get; set; }
-    /// <summary>The main service's price; each option carries its own
-    /// (SPEC §17.15.5, §17.10.6).</summary>
+    /// <summary>The main service's price; each option carries its own.</summary>
     public long PriceOre { get; set; }
     /// <summary>The service's name, read from the catalog at booking time — nothing
-    /// magazine-sized pulls on the public page; the data rides along with the line
-    /// (SPEC §17.12.6, §17.15.7, §22.15, §26.4.1).</summary>
+    /// magazine-sized pulls on the public page; the data rides along with the line.</summary>
     public string ItemName { get; set; } = "";
-    /// <summary>VAT rate, read from the catalog at booking time, same reason
-    /// (SPEC §17.8.5, §17.15.5, §22.15). The number is what is kept.</summary>
+    /// <summary>VAT rate, read from the catalog at booking time, same reason. The number is what is kept.</summary>
     public int VatRate { get; set; } = 25;
     public DateTime StartsAt { get; set; }
     public DateTime EndsAt { get; set; }
@@ -229,7 +220,7 @@ public class AppointmentService
     /// ordered for the bill.</summary>
     public List<AppointmentOption> Options { get; set; } = new();
 
-    /// <summary>The name for the whole booking (SPEC §17.11.9): the service's,
+    /// <summary>The name for the whole booking: the service's,
     /// extended with its options', as a multi-service line reads.</summary>
     public string Label => AppointmentOption.Label(ItemName, Options);
 }
@@ -289,42 +280,40 @@ public sealed class AppointmentOption
     }
 }
 
-/// <summary>What a resource, or a person, is occupied with (SPEC §17.15.3).
+/// <summary>What a resource, or a person, is occupied with.
 /// FK-anchored to the line for attribution only; deletion of the person cascade-cancels
-/// their lines so allocations always have a live target (§17.16.4). One row per segment
-/// (SPEC §17.15.5 seg; §30.14.1 — not the rule's model shape).</summary>
+/// their lines so allocations always have a live target. One row per segment.</summary>
 public class Allocation
 {
     public Guid Id { get; set; }
-    /// <summary>"work" (staff working hours) | "time" (working time, SPEC §22.19)
-    /// | "buffer" (SPEC §17.8.4).</summary>
+    /// <summary>"work" (staff working hours) | "time" (working time)
+    /// | "buffer".</summary>
     public string Kind { get; set; } = "";
     public Guid ShopId { get; set; }
-    /// <summary>Exactly one of (<see cref="StaffProfileId"/>, <see cref="ResourceId"/>) is set
-    /// (SPEC §17.15.5 — "owner binary search" keys on this split).</summary>
+    /// <summary>Exactly one of (<see cref="StaffProfileId"/>, <see cref="ResourceId"/>) is set.</summary>
     public Guid? StaffProfileId { get; set; }
     public Guid? ResourceId { get; set; }
     public DateTime StartsAt { get; set; }
     public DateTime EndsAt { get; set; }
     public Guid AppointmentId { get; set; }
     public Guid? AppointmentServiceId { get; set; }
-    /// <summary>Cascade-cancel marker on customer/resource deletion, since a swept allocation leaves no other trace (SPEC §17.15.5).</summary>
+    /// <summary>Cascade-cancel marker on customer/resource deletion, since a swept allocation leaves no other trace.</summary>
     public bool Active { get; set; } = true;
 }
 
-/// <summary>An append-only audit entry for an appointment (SPEC §17.13.2).</summary>
+/// <summary>An append-only audit entry for an appointment.</summary>
 public class AppointmentLog
 {
     public Guid Id { get; set; }
     public Guid AppointmentId { get; set; }
     public DateTime At { get; set; } = DateTime.UtcNow;
-    /// <summary>Who's at the action — kept verbatim across differing vocabularies (SPEC §17.15.3 — avoids quarrelling about which one's written down).</summary>
+    /// <summary>Who's at the action — kept verbatim across differing vocabularies.</summary>
     public string Actor { get; set; } = "";
     public string Action { get; set; } = "";
     public string? Details { get; set; }
 }
 
-/// <summary>One person's standing on one purpose (SPEC Annex B.4): the history of the
+/// <summary>One person's standing on one purpose: the history of the
 /// questions, never a flag updated in place — "that on the 10th of March I granted this"
 /// is the difference between a record and a promise.</summary>
 public class CustomerConsent
@@ -343,48 +332,46 @@ public class CustomerConsent
     public DateTime At { get; set; } = DateTime.UtcNow;
 }
 
-/// <summary>A booking account (SPEC §17.4, §17.17.10): one person, identified by login
+/// <summary>A booking account: one person, identified by login
 /// (phone or e-mail, <see cref="LoginKind"/>) and a password, kept on the company
-/// rather than on a shop — one login books anywhere in the company
-/// (SPEC §17.2.3). An order on one of these is booked by the account, on the
-/// company's dime, not by the customer
-/// (SPEC §17.4.7). Self-service only: staff never create one, nor do they leave the
-/// cash register to book (SPEC §17.4.4).
+/// rather than on a shop — one login books anywhere in the company. An order on one of these is booked by the account, on the
+/// company's dime, not by the customer. Self-service only: staff never create one, nor do they leave the
+/// cash register to book.
 ///
 /// <see cref="CustomerId"/> is the customer the login stands for, attached when they make
-/// their first booking (the mapping rule, SPEC §17.15.6) — null until then, and kept when
+/// their first booking (the mapping rule) — null until then, and kept when
 /// that booking is cancelled, quite simply they have been there once.
 /// The <see cref="PasswordHash"/> is the Identity format; the password itself is kept against
-/// no table of dry rot, no leak, no recognisable password (SPEC §17.18.2).</summary>
+/// no table of dry rot, no leak, no recognisable password.</summary>
 public class BookingAccount
 {
     public Guid Id { get; set; }
     public Guid CompanyId { get; set; }
-    /// <summary>What is typed: a Normalized phone or e-mail (SPEC §17.4.5). Unique within the company.</summary>
+    /// <summary>What is typed: a Normalized phone or e-mail. Unique within the company.</summary>
     public string Login { get; set; } = "";
     /// <summary>LoginKind.Phone | LoginKind.Email.</summary>
     public string LoginKind { get; set; } = "phone";
     public string Name { get; set; } = "";
 
-    /// <summary>BookingPasswordHasher's serialized hash — never the password (SPEC §17.4.6).
+    /// <summary>BookingPasswordHasher's serialized hash — never the password.
     /// How it is written does not anticipate web-only: the table's column comprehends both.</summary>
     public string PasswordHash { get; set; } = "";
 
-    /// <summary>Set once a code has been returned correctly (SPEC §17.4.5). Null: the account
+    /// <summary>Set once a code has been returned correctly. Null: the account
     /// is not usable, and no booking stands against it.</summary>
     public DateTime? VerifiedAt { get; set; }
     public DateTime? LastLoginAt { get; set; }
 
-    /// <summary>The customer the login stands for (SPEC §17.17.10) — null until the first
-    /// booking attaches one. Nullable BACKWARD compatible (SPEC §30.3.5).</summary>
+    /// <summary>The customer the login stands for — null until the first
+    /// booking attaches one. Nullable BACKWARD compatible.</summary>
     public Guid? CustomerId { get; set; }
 
-    /// <summary>Revocation cut-off (SPEC §17.18.2): when the password was last set.
+    /// <summary>Revocation cut-off: when the password was last set.
     /// Sessions issued before it are dead, which gives "log out everywhere" its first meaning
     /// — a signed cookie is alive until it expires even after the password changes.</summary>
     public DateTime? PasswordChangedAt { get; set; }
 
-    /// <summary>Brute-force delay (SPEC §17.18.2): failures since the last good login, and the
+    /// <summary>Brute-force delay: failures since the last good login, and the
     /// moment until which `/login` says nothing and makes no call — the code-login register of
     /// ICMS_3, ported. `LockedUntil` is a UTC instant read against the server's clock; the
     /// message carries a time, never a duration, because two laptops' clocks disagree and a
@@ -395,20 +382,19 @@ public class BookingAccount
     /// </summary>
     public DateTime? LockedUntil { get; set; }
 
-    /// <summary>The terms version accepted when the account was created (SPEC §17.19.2): the
+    /// <summary>The terms version accepted when the account was created: the
     /// half the web must prove by its own mouth.
     /// Careless-versioning protection: terms that have changed since are offered again, the
     /// next time a logged-in customer makes a booking, and may be accepted. Per-version
     /// rather than a bool, so publishing new terms knocks nobody out into a dead end.
-    /// Null predates this column — a key that fits either way (SPEC §30.3.5).</summary>
+    /// Null predates this column — a key that fits either way.</summary>
     public string? TermsVersion { get; set; }
 
     public DateTime CreatedAt { get; set; } = DateTime.UtcNow;
 }
 
-/// <summary>A sign-in attempt's secret (SPEC §17.4.4, §17.15.7): a 6-digit number to the
-/// phone, or — where no phone was given — returned on the kiosk in place of the SMS
-/// (SPEC §17.4.5), which is what the kiosk and the web share. Only the hash
+/// <summary>A sign-in attempt's secret: a 6-digit number to the
+/// phone, or — where no phone was given — returned on the kiosk in place of the SMS, which is what the kiosk and the web share. Only the hash
 /// is kept, no different to a password. Web-leg only for now, but the scale does not refuse a phone
 /// over everything else.</summary>
 public class BookingAccountCode
@@ -428,20 +414,19 @@ public class BookingAccountCode
     public DateTime? UsedAt { get; set; }
     public DateTime CreatedAt { get; set; } = DateTime.UtcNow;
 
-    /// <summary>"signup" (activate) or "change" (change the password, SPEC §17.19) — named
+    /// <summary>"signup" (activate) or "change" (change the password) — named
     /// rather than bool, so a third reason does not force a column anywhere else.</summary>
     public string Purpose { get; set; } = "signup";
 }
 
-/// <summary>One logged-in browser (SPEC §17.18.2): the bearer value in the cookie is a random
+/// <summary>One logged-in browser: the bearer value in the cookie is a random
 /// token, this row is its hash. No additions to the Identity shape — the cookie carries only
-/// an identifier, OAuthDataProtectorAdapter in code (SPEC §17.16.4).
+/// an identifier, OAuthDataProtectorAdapter in code.
 /// Keeping a logged-in customer signed in on a machine that walked away is the wish of
 /// every general customer and the terror of every security person: the art is the long
 /// lifetime with little exposure — a cookie in the database can be struck out one by one,
 /// which a signed value cannot — and a grace window of when the cookie was last renewed sits
-/// over the rotation, so a browser losing write-back of its cookie makes nobody fall over
-/// (SPEC §17.18.2).</summary>
+/// over the rotation, so a browser losing write-back of its cookie makes nobody fall over.</summary>
 public class BookingAccountSession
 {
     public Guid Id { get; set; }
@@ -451,15 +436,15 @@ public class BookingAccountSession
     /// Lookups hash the cookie value and compare here; the raw token is never stored.
     /// </summary>
     public string TokenHash { get; set; } = "";
-    /// <summary>Carries both Max-Age and Expires (SPEC §17.18.3): the "remember me" tick is
+    /// <summary>Carries both Max-Age and Expires: the "remember me" tick is
     /// what separates a weekend from a permanent fixture.</summary>
     public bool Persistent { get; set; }
     public DateTime ExpiresAt { get; set; }
     public DateTime CreatedAt { get; set; } = DateTime.UtcNow;
     public DateTime RotatedAt { get; set; } = DateTime.UtcNow;
 
-    /// <summary>Grace window (SPEC §17.18.4): after rotation the old cookie is accepted until
-    /// this moment — exactly like the 401-retry window of MachineToken (SPEC §16.8.4),
+    /// <summary>Grace window: after rotation the old cookie is accepted until
+    /// this moment — exactly like the 401-retry window of MachineToken,
     /// and exactly what MachineToken's relief window does not give: here it is a
     /// convenience, not a circuit breaker (MachineTokenRelief test on the register side).</summary>
     public string? PreviousTokenHash { get; set; }

@@ -4,7 +4,7 @@ using System.Text.Json.Serialization;
 namespace Pos.Domain.Staff;
 
 /// <summary>
-/// Commission rules, kept as a JSON company setting under the "staff." prefix (#1466).
+/// Commission rules, kept as a JSON company setting under the "staff." prefix.
 /// Validate() refuses combinations the setting cannot hold.
 /// </summary>
 public sealed class CommissionRules
@@ -112,7 +112,7 @@ public sealed class CommissionRules
 public sealed class CommissionRule
 {
     /// <summary>
-    /// The person the rule pays, or null when it pays a role (pos#1456).
+    /// The person the rule pays, or null when it pays a role.
     /// </summary>
     [JsonPropertyName("empId")] public string? EmpId { get; set; }
     [JsonPropertyName("roleId")] public Guid? RoleId { get; set; }

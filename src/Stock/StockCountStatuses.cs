@@ -1,7 +1,7 @@
 namespace Pos.Domain.Stock;
 
 /// <summary>
-/// Status of a stock take, as the app shows it (#1671).
+/// Status of a stock take, as the app shows it.
 /// </summary>
 public static class StockCountStatuses
 {

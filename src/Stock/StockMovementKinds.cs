@@ -1,7 +1,7 @@
 namespace Pos.Domain.Stock;
 
 /// <summary>
-/// Why the stock level changed (#1670). The delta is signed from the perspective of the
+/// Why the stock level changed. The delta is signed from the perspective of the
 /// vare: a sale removes stock, a receipt adds it.
 /// </summary>
 public static class StockMovementKinds

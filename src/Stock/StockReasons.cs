@@ -1,7 +1,7 @@
 namespace Pos.Domain.Stock;
 
 /// <summary>
-/// Reasons an operator can pick when adjusting stock (#1674). Free text is also allowed.
+/// Reasons an operator can pick when adjusting stock. Free text is also allowed.
 /// </summary>
 public static class StockReasons
 {

@@ -3,7 +3,7 @@ using Pos.Domain.Enums;
 namespace Pos.Domain.Stock;
 
 /// <summary>
-/// Rules for stock (#1672): which movements a document produces and when a product
+/// Rules for stock: which movements a document produces and when a product
 /// counts as low. Nothing here touches the database or a screen.
 /// </summary>
 public static class StockRules

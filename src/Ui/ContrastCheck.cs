@@ -3,7 +3,7 @@ namespace Pos.Domain.Ui;
 /// <summary>
 /// One foreground/background pairing together with its contrast ratio.
 ///
-/// The doctrine in SPEC §7 is that body type clears 4.5:1 and that
+/// The doctrine is that body type clears 4.5:1 and that
 /// enterability is never signalled by colour alone. This record is what
 /// a validation renders so an operator can be shown, rather than told,
 /// that a custom ground leaves the interface unreadable.
