@@ -63,10 +63,9 @@ public static partial class DanishAddressText
             new[] { street?.Trim(), number?.Trim() }.Where(x => !string.IsNullOrEmpty(x)));
         // The floor always gets exactly one trailing dot. For example, floor "2." with door "tv"
         // gives "2. tv".
-        var restdel = string.IsNullOrWhiteSpace(floor)
+        var rest = string.IsNullOrWhiteSpace(floor)
             ? door?.Trim()
             : floor.Trim().TrimEnd('.') + "." + (string.IsNullOrWhiteSpace(door) ? "" : " " + door!.Trim());
-        var rest = restdel;
         return string.IsNullOrWhiteSpace(rest) ? vej : vej + ", " + rest;
     }
 

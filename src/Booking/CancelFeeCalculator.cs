@@ -54,13 +54,13 @@ public static class CancelFeeCalculator
             // A percentage of zero or null falls back to the fixed amount; the percentage is
             // clamped to 0–100. Example: 50% of 45000 gives 22500, and 33% of 45001 rounds
             // 14850.33 to 14850.
-            var this_ = percent is > 0
+            var lineFee = percent is > 0
                 ? (long)Math.Round(total * Math.Clamp(percent.Value, 0, 100) / 100m,
                                    MidpointRounding.AwayFromZero)
                 : amountOre ?? 0;
             // Taking the maximum across lines keeps only the strictest line's fee; fees are never
             // summed.
-            fee = Math.Max(fee, this_);
+            fee = Math.Max(fee, lineFee);
         }
         // A negative configured amount becomes zero, and no fee can exceed what the booking costs.
         return Math.Clamp(fee, 0, Math.Max(0, total));

@@ -63,11 +63,11 @@ public static class OnlineBookingRules
 
     public static bool SameCustomer(string phoneA, string nameA, string phoneB, string nameB)
     {
-        var normA = NormalizePhone(phoneA);
-        var normB = NormalizeName(nameA);
+        var normPhoneA = NormalizePhone(phoneA);
+        var normNameA = NormalizeName(nameA);
         // A match needs at least 8 phone digits and a non-empty name, so blank or short input
         // never counts as the same customer.
-        return normA.Length >= 8 && normB.Length > 0 && normA == NormalizePhone(phoneB) && normB == NormalizeName(nameB);
+        return normPhoneA.Length >= 8 && normNameA.Length > 0 && normPhoneA == NormalizePhone(phoneB) && normNameA == NormalizeName(nameB);
     }
 
     /// <summary>Om aflysning endnu er gratis.</summary>

@@ -203,10 +203,9 @@ public static class PrepaymentSettlement
         // The prepaid rows are returned unchanged when their magnitude fits within the other rows;
         // a negative otherOre counts as zero.
         if (-total <= wanted) return (prepaid.ToList(), 0);
-        var give = wanted;
-        // Weights are the absolute prepaid amounts and the amount is -give, so the capped parts
-        // stay negative and add up exactly to -give. Example: prepaid -300,-100 with 200 other
+        // Weights are the absolute prepaid amounts and the amount is -wanted, so the capped parts
+        // stay negative and add up exactly to -wanted. Example: prepaid -300,-100 with 200 other
         // gives -150,-50 and a shortfall of 200.
-        return (PaymentPolicyCalculator.Split(-give, prepaid.Select(p => Math.Abs(p)).ToList()), -total - give);
+        return (PaymentPolicyCalculator.Split(-wanted, prepaid.Select(p => Math.Abs(p)).ToList()), -total - wanted);
     }
 }

@@ -169,8 +169,8 @@ public sealed class BookingPaymentSettings
     {
         var errors = Default.Validate("Standard");
         // Errors name the level but not which shop or treatment ID.
-        foreach (var (id, p) in Shops ?? new()) errors.AddRange(p.Validate("Butik"));
-        foreach (var (id, p) in Services ?? new()) errors.AddRange(p.Validate("Behandling"));
+        foreach (var (_, p) in Shops ?? new()) errors.AddRange(p.Validate("Butik"));
+        foreach (var (_, p) in Services ?? new()) errors.AddRange(p.Validate("Behandling"));
         return errors;
     }
 

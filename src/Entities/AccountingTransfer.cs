@@ -75,7 +75,7 @@ public class AccountingPeriodTransfer : ITransferRow
     /// a Z-report.
     /// </summary>
     public string PeriodKind { get; set; } = TransferPeriods.CalendarDay;
-    /// <summary>Period anfang, the same as the entry's Reference: "2026-05-18" for a
+    /// <summary>The period's key, the same as the entry's Reference: "2026-05-18" for a
     /// calendar day, the BusinessDay identity for the business day.</summary>
     public string PeriodKey { get; set; } = "";
     /// <summary>

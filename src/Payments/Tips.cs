@@ -21,19 +21,19 @@ public static class TipSplit
         // Lines without a positive amount are ignored. Lines with a blank creator count for the
         // clerk, and IDs are trimmed so the same employee with stray spaces is grouped once. The
         // order (largest share first, ties by ordinal ID) decides who gets the leftover øre.
-        var bilag = lines
+        var weights = lines
             .Where(l => l.BillOre > 0)
             .GroupBy(l => string.IsNullOrWhiteSpace(l.CreatedByEmpId) ? clerkEmpId : l.CreatedByEmpId!.Trim())
             .Select(g => (EmpId: g.Key!, Ore: g.Sum(x => x.BillOre)))
             .OrderByDescending(x => x.Ore).ThenBy(x => x.EmpId, StringComparer.Ordinal)
             .ToList();
-        var total = bilag.Sum(w => w.Ore);
+        var total = weights.Sum(w => w.Ore);
         // When no line has a positive amount, the whole tip goes to the clerk.
         if (total <= 0) return [(clerkEmpId!, tipOre)];
 
         // Floor is taken in decimal so the product does not overflow long. Example: a tip of 100
         // øre with shares A 200 and B 100 gives 66 and 33, leaving 1.
-        var shares = bilag.Select(w => (w.EmpId, Ore: (long)Math.Floor((decimal)tipOre * w.Ore / total))).ToList();
+        var shares = weights.Select(w => (w.EmpId, Ore: (long)Math.Floor((decimal)tipOre * w.Ore / total))).ToList();
         var rest = tipOre - shares.Sum(s => s.Ore);
         var i = 0;
         // The leftover is handed out one øre at a time from the largest share, wrapping round. In

@@ -57,7 +57,7 @@ public static class SmsNoReply
         template = string.IsNullOrWhiteSpace(template) ? DefaultTemplate : template!.Trim();
         // Falls back only when the template needs a phone; a template without {phone} is kept even
         // with no phone.
-        if (FormatPhone(phone) is not { } formatted && template.Contains("{phone}", StringComparison.Ordinal))
+        if (FormatPhone(phone) is null && template.Contains("{phone}", StringComparison.Ordinal))
         {
             // No phone on the shop: the sentence cannot carry an empty field. A blank
             // noPhoneTemplate means the built-in one is used.
