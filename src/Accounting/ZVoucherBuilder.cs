@@ -59,7 +59,7 @@ public static class ZVoucherBuilder
     /// Amounts use a sign convention: positive is debit, negative is credit. Every receipt posts
     /// its credits and then its debits.
     /// </summary>
-    private static Result Core(IEnumerable<CashTransaction> transactions, CashFigures z, DateOnly date,
+    private static Result Core(IEnumerable<CashTransaction> transactions, CashFigures cash, DateOnly date,
         string text, string reference, AccountingMapping map, Func<string, int?>? roundingAccount)
     {
         var errors = new List<string>();
@@ -264,14 +264,14 @@ public static class ZVoucherBuilder
         }
 
         // The report's own cash movements.
-        Post(map.CashAccount,   z.CashInOre,  "Pengeindskud",  "Kontant");
+        Post(map.CashAccount,   cash.CashInOre,  "Pengeindskud",  "Kontant");
         // Each cash figure posts as a pair of entries, so the figure keeps the voucher balanced on
         // its own.
-        Post(map.CashInAccount, -z.CashInOre, "Pengeindskud",  "Pengeindskud");
-        Post(map.CashOutAccount, z.CashOutOre, "Pengeudtag",    "Pengeudtag");
-        Post(map.CashAccount,   -z.CashOutOre, "Pengeudtag",    "Kontant");
+        Post(map.CashInAccount, -cash.CashInOre, "Pengeindskud",  "Pengeindskud");
+        Post(map.CashOutAccount, cash.CashOutOre, "Pengeudtag",    "Pengeudtag");
+        Post(map.CashAccount,   -cash.CashOutOre, "Pengeudtag",    "Kontant");
 
-        if (z.DifferenceOre is { } difference && difference != 0)
+        if (cash.DifferenceOre is { } difference && difference != 0)
         {
             // A surplus is positive, a deficit negative.
             Post(map.CashAccount, difference, "Kassedifference", "Kontant");
@@ -279,7 +279,7 @@ public static class ZVoucherBuilder
         }
 
         // Only a positive deposit is posted. Zero or negative deposits are ignored.
-        if (z.BankDepositOre is { } deposit && deposit > 0)
+        if (cash.BankDepositOre is { } deposit && deposit > 0)
         {
             Post(map.BankDepositAccount, deposit, "Til banken", "Til banken");
             Post(map.CashAccount, -deposit, "Til banken", "Kontant");

@@ -34,7 +34,7 @@ public static class AvailabilityEngine
 
     /// A day's opening(s) as UTC ranges.
     public static List<TimeRange> OpeningRanges(ShopHours hours, DateOnly date, TimeZoneInfo tz)
-        => hours.OpeningsOn(date).Select(o => new TimeRange(ToUtc(o.Item1, tz), ToUtc(o.Item2, tz)))
+        => hours.OpeningsOn(date).Select(o => new TimeRange(ToUtc(o.Open, tz), ToUtc(o.Close, tz)))
                                  .Where(r => r.End > r.Start).ToList();
 
     public static List<TimeRange> WorkingRanges(StaffAvailability s, DateOnly date, TimeZoneInfo tz) => Merge(

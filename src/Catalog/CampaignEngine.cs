@@ -40,7 +40,7 @@ public static class CampaignEngine
             var pool = units.Where(u => u.UsedBy == null).OrderByDescending(u => u.Price).ThenBy(u => u.Line.Key, StringComparer.Ordinal).ToList();
             int applications = 0;
 
-            if (c.Kind == "bundle")
+            if (c.Kind == Campaign.KindBundle)
             {
                 // A null MaxApplications lets the bundle repeat until a component can no longer be
                 // filled.
@@ -61,7 +61,7 @@ public static class CampaignEngine
                     long bundlePrice = (long)Math.Round(c.Amount * 100m, 0, MidpointRounding.AwayFromZero);
                     // A bundle is skipped when its price would not be below the items' normal
                     // total.
-                    if (set.Sum(u => u.Price) <= bundlePrice) break;   // takser ikke forhøjes
+                    if (set.Sum(u => u.Price) <= bundlePrice) break;
                     Spread(set, set.Sum(u => u.Price) - bundlePrice, c);
                     pool.RemoveAll(set.Contains); // units can only be used in one set
                     applications++;
@@ -78,22 +78,22 @@ public static class CampaignEngine
                 var set = eligible.GetRange(i, c.BuyQty);
                 switch (c.Kind)
                 {
-                    case "buyXpayY" when c.CheapestFree:
+                    case Campaign.KindBuyXPayY when c.CheapestFree:
                         foreach (var extra in set.Skip(c.PayQty)) { extra.Discount = extra.Price; extra.UsedBy = c; }
                         foreach (var paid in set.Take(c.PayQty)) paid.UsedBy = c;
                         break;
-                    case "buyXpayY":
+                    case Campaign.KindBuyXPayY:
                         // Integer division truncates, e.g. 3 for 2 on 1000+600+500: 2100*1/3 = 700
                         // cents.
                         Spread(set, set.Sum(u => u.Price) * (c.BuyQty - c.PayQty) / c.BuyQty, c);
                         break;
-                    case "xForAmount":
+                    case Campaign.KindXForAmount:
                         long bundlePrice = (long)Math.Round(c.Amount * 100m, 0, MidpointRounding.AwayFromZero);
                         long sum = set.Sum(u => u.Price);
                         if (sum <= bundlePrice) continue;
                         Spread(set, sum - bundlePrice, c);
                         break;
-                    case "percentOnNth":
+                    case Campaign.KindPercentOnNth:
                         // The last unit of each set is the cheapest because the pool is sorted by
                         // descending price.
                         var nth = set[^1];
@@ -106,9 +106,9 @@ public static class CampaignEngine
         }
 
         return units.Where(u => u.UsedBy != null)
-            .GroupBy(u => (u.Line.Key, u.UsedBy!))
+            .GroupBy(u => (u.Line.Key, Campaign: u.UsedBy!))
             .Select(g => new CampaignLineResult(g.Key.Key, g.Sum(u => u.Discount),
-                g.Key.Item2.Id, g.Key.Item2.Name, g.Key.Item2.Category, g.Key.Item2.Combinable))
+                g.Key.Campaign.Id, g.Key.Campaign.Name, g.Key.Campaign.Category, g.Key.Campaign.Combinable))
             .ToList();
     }
 
@@ -127,7 +127,6 @@ public static class CampaignEngine
             assigned += u.Discount;
             u.UsedBy = c;
         }
-        // rest cent får løbende cents
         int i = 0;
         // The leftover cents go one per unit from the start of the set, so 33/33/33 becomes
         // 34/33/33.

@@ -130,7 +130,7 @@ public static class LoyaltyEngine
             {
                 // Den billigste vare, der opfylder betingelserne, findes i kurven her og nu.
                 var candidates = lines.Where(l => Discountable(l) && !l.IsOption && !l.HasOptions
-                    && (p.RewardItemId is { } sku ? l.ItemId == sku : !l.NoDiscount && Counts(p, l))).ToList();
+                    && (p.RewardItemId is { } rewardItemId ? l.ItemId == rewardItemId : !l.NoDiscount && Counts(p, l))).ToList();
                 // When a reward item is configured but not in the basket, the caller is told to
                 // add it, not given a problem.
                 if (candidates.Count == 0)

@@ -57,7 +57,7 @@ public static class TipSplit
         // øre gives -3 each and the first -4. The leftover follows list order.
         var each = tipOre / empIds.Count;
         var rest = tipOre - each * empIds.Count;
-        return [.. empIds.Select((e, i) => (e, each + (i < Math.Abs(rest) ? Math.Sign(rest) : 0))).Where(s => s.Item2 != 0)];
+        return [.. empIds.Select((e, i) => (EmpId: e, Ore: each + (i < Math.Abs(rest) ? Math.Sign(rest) : 0))).Where(s => s.Ore != 0)];
     }
 
     /// <summary>Procent af salget, afrundet til hele kroner og mindst 1 kr.; 0 hvis salg eller procent ikke er positiv.</summary>
