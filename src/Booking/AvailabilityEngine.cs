@@ -185,7 +185,7 @@ public static class AvailabilityEngine
     static IEnumerable<StaffAvailability> OrderForAny(AvailabilityInput input, DateOnly day)
     {
         // Any value other than "priority" falls through to least-loaded ordering.
-        if (input.AnyStaffStrategy == "priority")
+        if (input.AnyStaffStrategy == BookingSettings.Priority)
             return input.Staff.OrderBy(s => s.SortOrder);
         // Least loaded that day (ties by sort order).
         var dayStart = ToUtc(day, 0, input.TimeZone);

@@ -86,7 +86,7 @@ public static class PaymentPolicyCalculator
         {
             // En rad utan koppling till någon tjänst, med momssats 25.
             return new PaymentQuote(OnlinePaymentMode.ReservationFee, fee, 0,
-                [new PrepaymentPart(Guid.Empty, "Reservationsgebyr", 25, fee)], visit);
+                [new PrepaymentPart(Guid.Empty, PaymentPolicy.ReservationFeeName, 25, fee)], visit);
         }
 
         // Optional payment offers the whole visit gross, split per VAT rate, and nothing is

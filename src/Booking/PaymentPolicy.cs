@@ -95,7 +95,7 @@ public sealed class PaymentPolicy
     /// </summary>
     public string Describe() => Mode switch
     {
-        OnlinePaymentMode.ReservationFee => "Reservationsgebyr " + Money.FormatDkk((FeeOre ?? 0)) + " (trækkes ikke fra prisen)",
+        OnlinePaymentMode.ReservationFee => "Reservationsgebyr " + Money.FormatDkk(FeeOre ?? 0) + " (trækkes ikke fra prisen)",
         OnlinePaymentMode.Deposit => DepositPercent is { } p
             ? $"Depositum {p} %"
             : "Depositum " + Money.FormatDkk(DepositFixedOre ?? 0),

@@ -35,7 +35,7 @@ public static class SegmentPlanner
         var firstRt = spec.Segments[0].ResourceTypeId;
         var lastRt = spec.Segments[^1].ResourceTypeId;
         if (spec.BufferBeforeMin > 0)
-            list.Add(new PlannedSegment(-spec.BufferBeforeMin, spec.BufferBeforeMin, "Buffer", true, firstRt));
+            list.Add(new PlannedSegment(-spec.BufferBeforeMin, spec.BufferBeforeMin, AllocationKinds.Buffer, true, firstRt));
         var offset = 0;
         foreach (var seg in spec.Segments)
         {
@@ -48,7 +48,7 @@ public static class SegmentPlanner
             offset += duration;
         }
         if (spec.BufferAfterMin > 0)
-            list.Add(new PlannedSegment(offset, spec.BufferAfterMin, "Buffer", true, lastRt));
+            list.Add(new PlannedSegment(offset, spec.BufferAfterMin, AllocationKinds.Buffer, true, lastRt));
         // Negative buffers add no segment and are reported as 0.
         return new ServicePlan(spec.ItemId, list, offset,
             Math.Max(0, spec.BufferBeforeMin), Math.Max(0, spec.BufferAfterMin));
@@ -64,12 +64,12 @@ public static class SegmentPlanner
         if (addOns is null || addOns.Count == 0) return plan;
         // Only the buffer after has a non-negative offset, since the buffer before always starts
         // below 0.
-        var bufferAfter = plan.Segments.FirstOrDefault(s => s.Kind == "Buffer" && s.OffsetMin >= 0);
+        var bufferAfter = plan.Segments.FirstOrDefault(s => s.Kind == AllocationKinds.Buffer && s.OffsetMin >= 0);
         // Reference equality removes just that one buffer instance; the buffer before stays in
         // place.
         var work = plan.Segments.Where(s => !ReferenceEquals(s, bufferAfter)).ToList();
         // Add-ons without their own resource type inherit the last non-buffer segment's type.
-        var lastRt = work.LastOrDefault(s => s.Kind != "Buffer")?.ResourceTypeId;
+        var lastRt = work.LastOrDefault(s => s.Kind != AllocationKinds.Buffer)?.ResourceTypeId;
         var offset = plan.ClientDurationMin;
         foreach (var add in addOns)
         {
