@@ -254,7 +254,7 @@ public static class OperatorAlertText
         if (what.Length > 90) what = what[..87] + "... - ";
         // 160 is the length of one GSM-7 SMS. For example, a 30-character header and the
         // 27-character Suffix leave 103 units for the reason.
-        var room = 160 - what.Length - Suffix.Length;
+        var room = Pos.Domain.Sms.SmsText.Gsm7Single - what.Length - Suffix.Length;
         // Length is measured in SMS units rather than characters. Even after Gsm, a character
         // counted as more than one unit shortens the room faster.
         if (Pos.Domain.Sms.SmsText.Measure(reason).Units > room)

@@ -55,7 +55,7 @@ public static partial class ErrorReportScrubber
     public static string Scrub(string? text)
     {
         if (string.IsNullOrEmpty(text)) return text ?? "";
-        var s = AuthHeaderRx().Replace(text, m => m.Groups[1].Value + " [skjult]");
+        var s = AuthHeaderRx().Replace(text, m => m.Groups[1].Value + " " + Hidden);
         s = KeyValueSecretRx().Replace(s, m => m.Groups[1].Value + Hidden);
         // Status tokens use base32-style characters and are replaced before the e-mail and phone
         // passes. This way, no digit run inside a token gets masked on its own.

@@ -105,7 +105,7 @@ public sealed class ReceiptPrintSettings
         var b = BranchTypes.Normalize(branch);
         return b switch
         {
-            "cafe" or "detail" or "frisor" or "skonhed" => "ask",
+            BranchTypes.Cafe or BranchTypes.Detail or BranchTypes.Frisor or BranchTypes.Skonhed => "ask",
             _ => "always",
         };
     }
