@@ -102,7 +102,7 @@ public static class ZVoucherBuilder
             Post(map.TipsAccount, -tips, "Drikkepenge", "Drikkepenge (skyldig til medarbejdere)", "none");
 
             if (t.TransType == TransType.ReceivingPayment && t.Lines.Count > 0
-                && t.Lines.All(l => l.LineKind == "giftCardSaleMulti"))
+                && t.Lines.All(l => l.LineKind == GiftCards.GiftCardLineKinds.SaleMulti))
             {
                 // Gift card sold: a liability instead of revenue.
                 Post(map.GiftCardAccount, -gross, "Gavekort solgt (flerformål)", "Gavekort (skyldig værdi)", "none");
@@ -151,7 +151,7 @@ public static class ZVoucherBuilder
                     }
                     switch (l.LineKind)
                     {
-                        case "giftCardSaleMulti":
+                        case GiftCards.GiftCardLineKinds.SaleMulti:
                             // Unlike the other cases, this one has no mapping guard, so an
                             // unmapped gift card account ends up in the missing list instead of
                             // falling through to sales.
@@ -159,16 +159,16 @@ public static class ZVoucherBuilder
                             break;
                         // With no gift card account mapped, these kinds fall through to default
                         // and post as ordinary sales.
-                        case "giftCardSale" or "giftCardRedeemed" when map.GiftCardAccount is > 0:
+                        case GiftCards.GiftCardLineKinds.Sale or GiftCards.GiftCardLineKinds.Redeemed when map.GiftCardAccount is > 0:
                             Post(map.GiftCardAccount, -l.AmountInOre,
-                                l.LineKind == "giftCardSale" ? "Gavekort solgt" : "Gavekort brugt",
+                                l.LineKind == GiftCards.GiftCardLineKinds.Sale ? "Gavekort solgt" : "Gavekort brugt",
                                 "Gavekort (skyldig værdi)", exempt ? "none" : null);
                             break;
                         // An unmapped claim account likewise falls through to ordinary sales.
                         case var kind when Orders.ClaimLineKinds.IsCompensation(kind) && map.ClaimCompensationAccount is > 0:
                             Post(map.ClaimCompensationAccount, -l.AmountInOre, "Erstatning (reklamation)", "Erstatninger (reklamationer)", "none");
                             break;
-                        case "externalGiftCard":
+                        case GiftCards.GiftCardLineKinds.External:
                             // Another provider's gift card posts on that provider's account – see AccountingMapping.
                             var provider = ProviderCode(l.Sku);
                             Post(ProviderAccount(map, provider), -l.AmountInOre,

@@ -90,8 +90,8 @@ public static class ClipCardEngine
             ? 0
             : u.Kind switch
             {
-                "redeem" => Math.Max(0, prepaid - u.ValueOre),
-                "unredeem" => -Math.Max(0, prepaid - u.ValueOre),
+                ClipCardUseKinds.Redeem => Math.Max(0, prepaid - u.ValueOre),
+                ClipCardUseKinds.Unredeem => -Math.Max(0, prepaid - u.ValueOre),
                 _ => 0,
             };
 

@@ -49,8 +49,8 @@ public static class LoyaltyPrograms
                 p.Name ??= "";
                 // Unknown or missing counter and reward values fall back to "visits" and
                 // "freeItem", so a stored program always has a kind the code handles.
-                if (!LoyaltyProgram.Counters.Contains(p.Counter)) p.Counter = "visits";
-                if (!LoyaltyProgram.Rewards.Contains(p.Reward)) p.Reward = "freeItem";
+                if (!LoyaltyProgram.Counters.Contains(p.Counter)) p.Counter = LoyaltyProgram.CountVisits;
+                if (!LoyaltyProgram.Rewards.Contains(p.Reward)) p.Reward = LoyaltyProgram.RewardFreeItem;
             }
             // Entries with an empty Id are dropped rather than repaired, so a program missing its
             // id vanishes on read and is gone after the next save.
@@ -105,23 +105,23 @@ public static class LoyaltyPrograms
                 errs.Add($"{name}: antal {(p.IsPoints ? "point" : "stempler")} pr. belønning skal være mellem 1 og {max}.");
 
             // An "items" counter with no groups and no items could never award a stamp.
-            if (p.Counter == "items" && p.GroupIds.Count == 0 && p.ItemIds.Count == 0)
+            if (p.Counter == LoyaltyProgram.CountItems && p.GroupIds.Count == 0 && p.ItemIds.Count == 0)
                 errs.Add($"{name}: vælg de grupper eller varer, der giver stempler.");
-            if (p.Counter == "amount")
+            if (p.Counter == LoyaltyProgram.CountAmount)
             {
                 if (p.PointsPerKrone <= 0 || p.PointsPerKrone > 100)
                     errs.Add($"{name}: point pr. krone skal være mellem 0,01 og 100.");
             }
             if (p.MinSpend < 0) errs.Add($"{name}: mindstebeløbet kan ikke være negativt.");
 
-            if (p.Reward == "amount")
+            if (p.Reward == LoyaltyProgram.RewardAmountOff)
             {
                 // The upper bound of 100,000 also triggers this message, although the message
                 // names only the lower bound.
                 if (p.RewardAmount <= 0 || p.RewardAmount > 100_000)
                     errs.Add($"{name}: rabatbeløbet skal være over 0 kr.");
             }
-            if (p.Reward == "percent")
+            if (p.Reward == LoyaltyProgram.RewardPercentOff)
             {
                 if (p.RewardPercent <= 0 || p.RewardPercent > 100)
                     errs.Add($"{name}: rabatten skal være mellem 1 og 100 %.");
