@@ -4,7 +4,7 @@ using Pos.Domain.Enums;
 
 namespace Pos.Domain.Tests;
 
-/// <summary>A1–A5: account mapping, card routing and the Z-report, period and expense vouchers.</summary>
+/// <summary>Account mapping, card routing and the Z-report, period and expense vouchers.</summary>
 public class AccountingTests
 {
     static AccountingMapping Map() => new()

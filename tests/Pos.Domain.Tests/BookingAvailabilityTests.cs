@@ -4,7 +4,7 @@ using Pos.Domain.Ui;
 
 namespace Pos.Domain.Tests;
 
-/// <summary>B1–B3: slot search, time helpers and service planning.</summary>
+/// <summary>Slot search, time helpers and service planning.</summary>
 public class BookingAvailabilityTests
 {
     static readonly TimeZoneInfo Cph = BookingTime.Zone;

@@ -3,7 +3,7 @@ using Pos.Domain.Entities;
 
 namespace Pos.Domain.Tests;
 
-/// <summary>B4–B18: status rules, settings, payments, accounts, series, waitlist, forms.</summary>
+/// <summary>Status rules, settings, payments, accounts, series, waitlist, forms.</summary>
 public class BookingRulesTests
 {
     static readonly Guid Shop = Guid.NewGuid(), ItemA = Guid.NewGuid(), ItemB = Guid.NewGuid();

@@ -12,7 +12,7 @@ using Pos.Domain.Ui;
 
 namespace Pos.Domain.Tests;
 
-/// <summary>The logic written to make the library build, each through the job that uses it.</summary>
+/// <summary>Money, card brands, print modes, discount categories, features, branch profiles, shop hours, order status tokens and printer connections, each through the call that uses it.</summary>
 public class BuildTests
 {
     [Fact]

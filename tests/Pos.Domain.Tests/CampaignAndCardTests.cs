@@ -5,7 +5,7 @@ using Pos.Domain.GiftCards;
 
 namespace Pos.Domain.Tests;
 
-/// <summary>C1–C2, K1–K3 and G1–G4: campaigns, clip cards and gift cards.</summary>
+/// <summary>Campaigns, clip cards and gift cards.</summary>
 public class CampaignAndCardTests
 {
     static readonly Guid X = Guid.NewGuid(), Y = Guid.NewGuid(), Z = Guid.NewGuid(), Shop = Guid.NewGuid();

@@ -3,7 +3,7 @@ using Pos.Domain.Enums;
 
 namespace Pos.Domain.Tests;
 
-/// <summary>E1–E9: the entities and entity helpers that compute something.</summary>
+/// <summary>The entities and entity helpers that compute something.</summary>
 public class EntityTests
 {
     static readonly DateTime Now = new(2026, 1, 5, 12, 0, 0, DateTimeKind.Utc);

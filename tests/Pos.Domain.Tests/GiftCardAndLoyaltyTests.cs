@@ -4,7 +4,7 @@ using Pos.Domain.Loyalty;
 
 namespace Pos.Domain.Tests;
 
-/// <summary>G1–G4 and L1–L6: gift cards and loyalty.</summary>
+/// <summary>Gift cards and loyalty.</summary>
 public class GiftCardAndLoyaltyTests
 {
     static readonly Guid A = Guid.NewGuid(), B = Guid.NewGuid(), Excluded = Guid.NewGuid();

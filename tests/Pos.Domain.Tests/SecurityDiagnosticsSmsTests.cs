@@ -8,7 +8,7 @@ using Pos.Domain.Ui;
 
 namespace Pos.Domain.Tests;
 
-/// <summary>S1–S2, R1–R2, D1–D6, M1–M4 and U1–U2.</summary>
+/// <summary>Discount limits, permissions, branches, error classification and alerts, SMS texts, contrast and addresses.</summary>
 public class SecurityDiagnosticsSmsTests
 {
     [Fact]

@@ -12,7 +12,7 @@ using Pos.Domain.Stock;
 
 namespace Pos.Domain.Tests;
 
-/// <summary>A6–A15 and O1–O4: signing, numbering, printing, stock, commission, tips and orders.</summary>
+/// <summary>Signing, numbering, printing, stock, commission, tips and orders.</summary>
 public class SigningAndOperationsTests
 {
     static readonly RSA Key = RsaSignatureChain.CreateKey();
