@@ -58,7 +58,7 @@ public static class CampaignEngine
                         set.AddRange(match);
                     }
                     if (set.Count == 0) break;
-                    long bundlePrice = (long)Math.Round(c.Amount * 100m, 0, MidpointRounding.AwayFromZero);
+                    long bundlePrice = Money.FromDecimal(c.Amount);
                     // A bundle is skipped when its price would not be below the items' normal
                     // total.
                     if (set.Sum(u => u.Price) <= bundlePrice) break;
@@ -88,7 +88,7 @@ public static class CampaignEngine
                         Spread(set, set.Sum(u => u.Price) * (c.BuyQty - c.PayQty) / c.BuyQty, c);
                         break;
                     case Campaign.KindXForAmount:
-                        long bundlePrice = (long)Math.Round(c.Amount * 100m, 0, MidpointRounding.AwayFromZero);
+                        long bundlePrice = Money.FromDecimal(c.Amount);
                         long sum = set.Sum(u => u.Price);
                         if (sum <= bundlePrice) continue;
                         Spread(set, sum - bundlePrice, c);
